@@ -1,0 +1,6 @@
+namespace ObnoRo.Common.Authentication {
+    public class LoginRequest : ServiceRequest {
+        public string Username { get; set; }
+        public string Password { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace ObnoRo.Common.Templates {
+    public class TemplateGetRequest : ServiceRequest {
+        public string AccountId { get; set; }
+    }
+}
