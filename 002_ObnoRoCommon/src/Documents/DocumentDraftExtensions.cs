@@ -12,6 +12,10 @@ namespace ObnoRo.Common.Documents
         /// </summary>
         public static Account GetAccount(this DocumentDraft draft)
         {
+            if (draft.AccountJson == null)
+            {
+                return null;
+            }
             var account = JsonConvert.DeserializeObject<Account>(draft.AccountJson);
             return account;
         }
@@ -21,6 +25,10 @@ namespace ObnoRo.Common.Documents
         /// </summary>
         public static IEnumerable<DocumentEditingLine> GetItems(this DocumentDraft draft)
         {
+            if (draft.ItemsJson == null)
+            {
+                return null;
+            }
             var items = JsonConvert.DeserializeObject<IEnumerable<DocumentEditingLine>>(draft.ItemsJson);
             return items;
         }
@@ -35,8 +43,7 @@ namespace ObnoRo.Common.Documents
         /// </summary>
         public static void AddItem(this DocumentDraft draft, DocumentEditingLine item)
         {
-            // Throws on a draft with no items yet, because GetItems then returns null.
-            var items = draft.GetItems().ToList();
+            var items = (draft.GetItems() ?? Enumerable.Empty<DocumentEditingLine>()).ToList();
             items.Add(item);
             draft.ItemsJson = JsonConvert.SerializeObject(items);
         }
