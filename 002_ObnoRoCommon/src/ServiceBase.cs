@@ -17,7 +17,7 @@ namespace ObnoRo.Common {
         protected async Task<TServiceResponse> PostAsync<TServiceResponse>(string server, string requestUri, ServiceRequest request) where TServiceResponse : ServiceResponse {
             try {
                 var client = new HttpClient();
-                client.BaseAddress = new Uri(string.Format("https://{0}.servicehost.example/api/", server));
+                client.BaseAddress = new Uri(string.Format(Environment.GetEnvironmentVariable("OBNORO_SERVICE_URL") ?? "https://{0}.servicehost.example/api/", server));
 
                 string requestJson = request != null ? JsonConvert.SerializeObject(request) : string.Empty;               
                 var content = new FormUrlEncodedContent(new[] {

@@ -35,7 +35,7 @@ namespace ObnoRo.Android.Screens.Helper
         public static bool CheckInternetConnection()
         {
 
-            string CheckUrl = "http://google.com";
+            string CheckUrl = System.Environment.GetEnvironmentVariable("OBNORO_CHECK_URL") ?? "http://google.com";
 
             try
             {
