@@ -155,7 +155,7 @@ namespace ObnoRo.Android.Screens.AccountSearchScreen
                         var accountService = new AccountService(LoginDialogViewController.appCont);
 
                         var serverReturnArgs = await accountService.List(LoginDialogViewController.appCont.Server, LoginDialogViewController.appCont.UserAccountId.ToString(),
-                                                                                 mSearchText.Text == string.Empty ? null : mSearchText.Text);
+                                                                                 mSearchText.Text == string.Empty ? null : mSearchText.Text, 0);
 
                         // Every path that shows loadingDialog must dismiss it; only WebException
                         // is caught, so other exceptions leave it showing.

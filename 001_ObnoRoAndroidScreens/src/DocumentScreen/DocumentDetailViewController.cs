@@ -16,7 +16,6 @@ using Android.Widget;
 using Android.Support.V4.Widget;
 using ObnoRo.Common.Documents;
 using ObnoRo.Common;
-using ObnoRo.Common.Dto;
 using ObnoRo.Common.Extensions;
 using ObnoRo.Android.Screens.LoginScreen;
 using System.Net;

@@ -11,7 +11,6 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using ObnoRo.Android.Screens.LoginScreen;
 using ObnoRo.Common;
-using ObnoRo.Common.Dto;
 using ObnoRo.Common.Extensions;
 using ObnoRo.Android.Screens.Helper;
 using System;

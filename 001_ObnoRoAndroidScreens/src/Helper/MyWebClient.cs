@@ -1,5 +1,4 @@
 using System;
-using ObnoRo.Common.Api;
 using System.Net;
 
 

@@ -79,9 +79,6 @@ namespace ObnoRo.Android.Screens.ItemSearchScreen
             itemName.Text = itemNameString;
 
             itemPrice.Text = "$" + string.Format("{0:0.00}", Math.Round(item.Price, 2));
-            // This assignment replaces the formatted price from the line above, so the raw
-            // ToString text is what appears.
-            itemPrice.Text = "$" + item.Price.ToString();
             itemQuality.Text = item.Quality;
 
 

@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading.Tasks;
 using ObnoRo.Android.Screens.Helper;
 using ObnoRo.Common.Authentication;
+using AppContext = ObnoRo.Android.Screens.Helper.AppContext;
 
 namespace ObnoRo.Android.Screens.LoginScreen
 {

@@ -164,7 +164,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
                     if (insertedID > 0)
                     {
                         Intent returnIntent = new Intent(this, typeof(LoginListViewController));
-                        returnIntent.PutExtra("inserted", insertedID);
+                        returnIntent.PutExtra("inserted", insertedID > 0);
                         SetResult(Result.Ok, returnIntent);
                         Finish();
                     }

@@ -12,6 +12,7 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.Graphics;
+using AppContext = ObnoRo.Android.Screens.Helper.AppContext;
 
 namespace ObnoRo.Android.Screens.LoginScreen
 {

@@ -9,7 +9,6 @@ using Android.Runtime;
 using ObnoRo.Common;
 using ObnoRo.Common.Documents;
 using ObnoRo.Common.Templates;
-using ObnoRo.Common.Messages;
 using Android.Text;
 using Android.Support.V7.App;
 using Android.Support.V7.Widget;

@@ -9,17 +9,12 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Android.OS;
-using ObnoRo.Common.Helpers;
 using ObnoRo.Common.Documents;
 using ObnoRo.Common;
-using ObnoRo.Android.Helper;
 using Android;
-using ObnoRo.Common.Devices;
-using ObnoRo.Common.WebRequest;
 using ObnoRo.Android.Screens.DocumentScreen;
 using Android.Graphics;
 using Android.Net;
-using ObnoRo.Common.Api;
 using Android.Content.PM;
 using Android.Provider;
 using Android.App.Job;
@@ -27,10 +22,7 @@ using Android.Graphics.Drawables;
 using Android.Support.V4.View;
 using Android.InputMethodServices;
 using Android.Views.InputMethods;
-using ObnoRo.Android.Screens.NewDocScreen;
 using ObnoRo.Android.Screens.Helper;
-using ObnoRo.Common.Device;
-using ObnoRo.Android.Widget;
 
 namespace ObnoRo.Android.Screens.OrderScreen
 {

@@ -240,6 +240,7 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
         public void setAccountToDocumentFilter()
         {
             Intent accountActivity = new Intent(this, typeof(AccountSearchListViewController));
+            accountActivity.PutExtra("Parent", Helper.Common.parentDocumentFilterViewController);
             this.StartActivity(accountActivity);
         }
 		
