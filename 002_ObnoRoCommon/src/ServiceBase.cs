@@ -16,7 +16,7 @@ namespace ObnoRo.Common {
 
         protected async Task<TServiceResponse> PostAsync<TServiceResponse>(string server, string requestUri, ServiceRequest request) where TServiceResponse : ServiceResponse {
             try {
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 client.BaseAddress = new Uri(string.Format(Environment.GetEnvironmentVariable("OBNORO_SERVICE_URL") ?? "https://{0}.servicehost.example/api/", server));
 
                 string requestJson = request != null ? JsonConvert.SerializeObject(request) : string.Empty;               
@@ -24,7 +24,7 @@ namespace ObnoRo.Common {
     		        new KeyValuePair<string, string>("r", requestJson)
     	        });                
                 
-                var response = await client.PostAsync(requestUri, content);
+                using var response = await client.PostAsync(requestUri, content);
 
                 string responseJson = await response.Content.ReadAsStringAsync();
                 
@@ -37,6 +37,8 @@ namespace ObnoRo.Common {
                 	return CreateErrorResponse<TServiceResponse>("The server does not exist. Please contact your supplier for the correct server name.");
 				}            
                 return CreateErrorResponse<TServiceResponse>(ex.Message);
+            } catch (HttpRequestException ex) when (ex.HttpRequestError == HttpRequestError.NameResolutionError) {
+                return CreateErrorResponse<TServiceResponse>("The server does not exist. Please contact your supplier for the correct server name.");
             } catch (Exception ex) {
                 return CreateErrorResponse<TServiceResponse>(ex.Message);
             }

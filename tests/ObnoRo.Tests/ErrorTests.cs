@@ -39,13 +39,16 @@ namespace ObnoRo.Tests
             var yesterday = DateTime.Today.AddDays(-1);
             var sunday = DateTime.Today.AddDays(7 - (int)DateTime.Today.DayOfWeek);
             var s = App.Run(App.SignIn("customer"), "tap ordersFab", "tap deliveryDate", App.Pick(yesterday), App.Pick(sunday), "back",
-                "type orderAddItemListView:0/ItemQty 2", "type orderAddItemListView:0/ItemQty 0", "menu saveOrder", "choose Yes");
+                "type orderAddItemListView:0/ItemQty 2", "type orderAddItemListView:0/ItemQty .", "scroll orderAddItemListView 0",
+                "type orderAddItemListView:0/ItemQty 0", "menu saveOrder", "choose Yes");
             Assert.Contains("deliveryDate: \"" + App.Shown(DateTime.Today.AddDays(1)) + "\"", App.At(s, "tap deliveryDate"));
             Assert.Contains(Environment.NewLine + "! ", App.At(s, App.Pick(yesterday)));
             var refused = App.At(s, App.Pick(sunday));
             Assert.Contains("deliveryDate: \"" + App.Shown(sunday) + "\"", refused);
             Assert.Contains("[dialog] Error", refused);
             Assert.Contains("Sundays", refused);
+            // A quantity that isn't a number yet survives the row being bound again.
+            Assert.Contains("orderAddItemListView[0] ItemQty: \".\"", App.At(s, "scroll orderAddItemListView 0"));
             Assert.Contains("An empty order cannot be placed.", s[^1]);
             Assert.Contains("== OrderCreateViewController", s[^1]);
         }

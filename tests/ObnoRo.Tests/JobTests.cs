@@ -145,12 +145,31 @@ namespace ObnoRo.Tests
                 App.At(s, "menu saveOrder"));
             Assert.Contains("[toast] Order created successfully", s[^1]);
             Assert.Contains("DocumentClientName: \"Seaside Kiosk\"", s[^1]);
+
+            // Lines entered for one account are dropped when another account is picked.
+            s = App.Run(App.SignIn("admin"), "tap ordersFab", "tap accountName", "type txtSearch cafe", "search txtSearch", "item mList 0",
+                "type orderAddItemListView:1/ItemQty 3", "tap deliveryDate", App.Pick(day), "tap accountName", "type txtSearch group", "search txtSearch",
+                "item mList 0", "tap accountName", "type txtSearch kiosk", "search txtSearch", "item mList 0", "type orderAddItemListView:1/ItemQty 2",
+                "menu saveOrder", "choose Yes");
+            Assert.Contains("totalPrice: \"$36.00\"", App.At(s, App.Pick(day)));
+            Assert.DoesNotContain("\"Save\" disabled", App.At(s, App.Pick(day)));
+            Assert.Contains("accountName: \"Harbour Group\"", App.At(s, "item mList 0", 2));
+            Assert.Contains("orderAddItemListView: list of 0", App.At(s, "item mList 0", 2));
+            var picked = App.At(s, "item mList 0", 3);
+            Assert.Contains("accountName: \"Seaside Kiosk\"", picked);
+            Assert.Contains("totalItemCount: \"0\"", picked);
+            Assert.Contains("totalPrice: \"$0.00\"", picked);
+            Assert.Contains("menu: saveOrder \"Save\" disabled", picked);
+            Assert.Contains("[dialog] Create Order: Are you sure to create an order for total price of $4.20 on delivery date " + App.Shown(day) + "?",
+                App.At(s, "menu saveOrder"));
+            Assert.Contains("[toast] Order created successfully", s[^1]);
         }
 
         [Fact]
         public void Job11_EditOrderMarksChangeAsksOnBackAndSaves()
         {
-            var s = App.Run(App.SignIn("customer"), "item ordersListView 0", "type listView1:0/edtxtQty 9", "back", "choose No",
+            var s = App.Run(App.SignIn("customer"), "item ordersListView 0", "type listView1:0/edtxtQty 9",
+                "type listView1:1/edtxtQty .", "scroll listView1 0", "type listView1:1/edtxtQty 3", "back", "choose No",
                 "menu menu_order_edit_save", "choose Yes");
             var loaded = App.At(s, "item ordersListView 0");
             Assert.Contains("toolbar \"Update Order (OR1006)\"", loaded);
@@ -158,6 +177,9 @@ namespace ObnoRo.Tests
             Assert.Contains("listView1[0] edtxtQty: \"6\"", loaded);
             Assert.Contains("toolbar \"Update Order (OR1006)*\"", App.At(s, "type listView1:0/edtxtQty 9"));
             Assert.Contains("totalprice: \"$46.50\"", App.At(s, "type listView1:0/edtxtQty 9"));
+            // A lone "." (a number not yet finished) survives the row being bound again.
+            Assert.Contains("listView1[1] edtxtQty: \".\"", App.At(s, "scroll listView1 0"));
+            Assert.Contains("listView1[1] txtItemTotalPrice: \"$0.00\"", App.At(s, "scroll listView1 0"));
             Assert.Contains("[dialog] Confirmation: You have made changes to this order.", App.At(s, "back"));
             Assert.Contains("== OrderEditViewController", App.At(s, "choose No"));
             Assert.Contains("Are you sure to update the order #OR1006 for total price of $46.50", App.At(s, "menu menu_order_edit_save"));

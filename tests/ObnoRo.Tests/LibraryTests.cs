@@ -59,7 +59,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void DateExtensions_SmartDatesAndParsing()
+        public void DateExtensions_SmartDatesEasternStandardTimeAndParsing()
         {
             var today = DateTime.Today;
             Assert.Equal("Today", today.AddHours(5).ToSmartDateString());
@@ -69,6 +69,10 @@ namespace ObnoRo.Tests
             Assert.Equal(sameYear.ToString("dd MMM"), sameYear.ToSmartDateString());
             var otherYear = new DateTime(today.Year - 2, 3, 4);
             Assert.Equal(otherYear.ToString("dd MMM yy"), otherYear.ToSmartDateString());
+
+            // Australian Eastern Standard Time is ten hours ahead of UTC.
+            Assert.Equal(new DateTime(2026, 6, 1, 10, 0, 0), new DateTime(2026, 6, 1, 0, 0, 0, DateTimeKind.Utc).ToAUSEasternStandardTime());
+            Assert.Equal(today, ((DateTime?)null).ToAUSEasternStandardTime(today));
 
             Assert.Equal(new DateTime(2026, 2, 28), "28/02/2026".ToDate());
             var fallback = new DateTime(2000, 1, 1);

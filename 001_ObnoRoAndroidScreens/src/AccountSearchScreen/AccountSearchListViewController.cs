@@ -157,8 +157,8 @@ namespace ObnoRo.Android.Screens.AccountSearchScreen
                         var serverReturnArgs = await accountService.List(LoginDialogViewController.appCont.Server, LoginDialogViewController.appCont.UserAccountId.ToString(),
                                                                                  mSearchText.Text == string.Empty ? null : mSearchText.Text, 0);
 
-                        // Every path that shows loadingDialog must dismiss it; only WebException
-                        // is caught, so other exceptions leave it showing.
+                        // Every path that shows loadingDialog must dismiss it, the catch below
+                        // included.
                         if (serverReturnArgs.Success)
                         {
                             if (serverReturnArgs.Accounts != null)
@@ -270,7 +270,7 @@ namespace ObnoRo.Android.Screens.AccountSearchScreen
                     return false;
                 }
             }
-            catch (System.Net.WebException e)
+            catch (Exception)
             {
                 if (loadingDialog != null)
                 {

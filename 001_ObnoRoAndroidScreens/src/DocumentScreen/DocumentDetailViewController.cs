@@ -88,7 +88,7 @@ namespace ObnoRo.Android.Screens.DocumentScreen
 
         /// <summary>
         /// Returns true only when the server call succeeds. Every handled path dismisses the
-        /// progress dialog before returning. Only WebException is caught here.
+        /// progress dialog before returning, the catch included.
         /// </summary>
         private async Task<bool> getDocumentDetails()
         {
@@ -137,9 +137,9 @@ namespace ObnoRo.Android.Screens.DocumentScreen
 
                         DeliveryDate.Text = documentDetail.Count.ToString();
 
-                        // The adapter is created only when there is at least one row. With zero
-                        // rows, whatever adapter the list already had stays attached.
-                        if (documentDetail != null && documentDetail.Count > 0)
+                        // The adapter is created on every load, so with zero rows the list shows
+                        // none of an earlier load's rows.
+                        if (documentDetail != null)
                         {
 
                             adapter = new DocumentDetailItemListItemAdapter(this, documentDetail);
@@ -165,7 +165,7 @@ namespace ObnoRo.Android.Screens.DocumentScreen
                     return false;
                 }
             }
-            catch (WebException webEx)
+            catch (Exception)
             {
                 showError("Internet Network is not available. Please try again.");
                 // progress is still null if ProgressDialog.Show threw before it was assigned.

@@ -225,6 +225,7 @@ namespace ObnoRo.Android.Screens.ItemSearchScreen
         public async Task<bool> populateItems()
         {
             bool isPopulated = false;
+            ProgressDialog progressDialog = null;
             try
             {
                 if (Common.CheckInternetConnection())
@@ -241,13 +242,12 @@ namespace ObnoRo.Android.Screens.ItemSearchScreen
                         var accountID = selectedAccountID;
                         // Shown as indeterminate and dismissed on both the success and failure
                         // branches.
-                        ProgressDialog progressDialog = ProgressDialog.Show(this, "Please wait...", "Loading Items...", true);
+                        progressDialog = ProgressDialog.Show(this, "Please wait...", "Loading Items...", true);
                         var response = await itemService.Search(serverUrl, accountID, txtSearch.Text);
                         if (response.Success)
                         {
-                            if (response.Items != null)
-                            { items = new List<Item>(); }
-                            foreach (var item in response.Items)
+                            items = new List<Item>();
+                            foreach (var item in response.Items ?? new List<Item>())
                             {
                                 items.Add(item);
                             }
@@ -302,6 +302,10 @@ namespace ObnoRo.Android.Screens.ItemSearchScreen
             }
             catch (System.Net.WebException wEx)
             {
+                if (progressDialog != null)
+                {
+                    progressDialog.Dismiss();
+                }
                 showError("Internet Network is not available. Please try again.");
                 isPopulated = false;
             }

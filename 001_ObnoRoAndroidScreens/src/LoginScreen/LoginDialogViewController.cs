@@ -107,8 +107,6 @@ namespace ObnoRo.Android.Screens.LoginScreen
                     AppContext ac = new AppContext("", login.Username, "");
                     AuthenticationService service = new AuthenticationService(ac);
 
-                    // Only WebException is caught below; any other exception from this call
-                    // propagates to the async void click handler.
                     LoginResponse response = await service.Login(login.ServerIdentifier, login.Username, passwordField.Text);
 
                     if (response.Success && response.CanLogin)
@@ -196,7 +194,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
                     return false;
                 }
             }
-            catch (System.Net.WebException webEx)
+            catch (Exception webEx)
             {
                 if (progressDialog != null)
                 {

@@ -57,8 +57,8 @@ namespace ObnoRo.Android.Screens.LoginScreen
                 btn.Text = "Update";
                 populateControls();
             }
-            chkbxIsRememberPassword.Checked = true;
-            txtPassword.Enabled = true;
+            chkbxIsRememberPassword.Checked = parentActivityMessage == "New" || txtPassword.Text != "";
+            txtPassword.Enabled = chkbxIsRememberPassword.Checked;
 
             chkbxIsRememberPassword.CheckedChange += chkbxIsRememberPassword_CheckedChange;
             btn.Click += AddLogin_Click;
@@ -155,6 +155,10 @@ namespace ObnoRo.Android.Screens.LoginScreen
                         returnIntent.PutExtra("updated", isRowUpdated);
                         SetResult(Result.Ok, returnIntent);
                         Finish();
+                    }
+                    else
+                    {
+                        showError(errorMessage);
                     }
                 }
 

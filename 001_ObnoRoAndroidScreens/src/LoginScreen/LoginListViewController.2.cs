@@ -28,6 +28,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
         ListView loginListView;
         List<Login> loginList;
         private bool isInternetConnected;
+        private bool listHandlersAttached;
         private EditText txtUserName;
         private EditText txtPassword;
         private CheckBox chkbxSaveLoginDetails;
@@ -117,6 +118,10 @@ namespace ObnoRo.Android.Screens.LoginScreen
             var adapter = new LoginListViewItemAdapter(this, loginList, isInternetConnected);
 
             loginListView.Adapter = adapter;
+            // The handlers read loginList, so they are attached once and serve every reload.
+            if (listHandlersAttached)
+                return;
+            listHandlersAttached = true;
             loginListView.ItemClick += (object sender, AdapterView.ItemClickEventArgs e) =>
             {
                 var login = loginList.ElementAt(e.Position);

@@ -162,8 +162,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
                     return;
                 }
 
-                // The same message is shown after an edit.
-                Toast.MakeText(this, "Login was successfully created.", ToastLength.Long).Show();
+                Toast.MakeText(this, updated ? "Login was successfully updated." : "Login was successfully created.", ToastLength.Long).Show();
             }
         }
 
@@ -263,7 +262,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
         /// <summary>
         /// Signs in with the login's stored password and fills the shared session in
         /// LoginDialogViewController.appCont. It works the same way as the dialog's isLogin, except
-        /// that a WebException shows the generic network message.
+        /// that an exception shows the generic network message.
         /// </summary>
         public async Task<bool> isLogin(Login login)
         {
@@ -366,7 +365,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
                 }
 
             }
-            catch (System.Net.WebException)
+            catch (System.Exception)
             {
                 System.Console.WriteLine("Log.... Exception entered received");
                 if (progressDialog != null)

@@ -73,6 +73,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
             if (isInternetConnected && login.ServerLogoUrl != null && login.ServerLogoUrl != "")
             {
                 int reconnectAttempt = 1;
+            retry:
                 try
                 {
                     setLoginImage(login.ServerLogoUrl, ref txtImage);
@@ -81,8 +82,8 @@ namespace ObnoRo.Android.Screens.LoginScreen
                 {
                     if (reconnectAttempt < 3)
                     {
-                        setLoginImage(login.ServerLogoUrl, ref txtImage);
                         reconnectAttempt++;
+                        goto retry;
                     }
                     else
                         txtImage.SetImageResource(Resource.Drawable.imgsettings);

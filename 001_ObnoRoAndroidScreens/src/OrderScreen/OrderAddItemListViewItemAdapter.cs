@@ -80,8 +80,8 @@ namespace ObnoRo.Android.Screens.OrderScreen
             if (items != null && items.Count > 0)
             {
                 // The holder arrays get 20 spare slots over the item count, or 30 when there are
-                // no items. editTextCounter indexes them with no bound check, so more recorded
-                // views than slots throws IndexOutOfRangeException.
+                // no items. GetView records each position once, so editTextCounter never passes
+                // the item count.
                 editTextHolder = new EditText[items.Count+20];
                 editTextHolderPosition = new int[items.Count + 20];
             }
@@ -173,7 +173,8 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
 
             // A new row view is inflated only when no recycled view is given. Its quantity box is
-            // recorded in the holder arrays along with the position it was first built for.
+            // recorded in the holder arrays along with the position it was first built for,
+            // unless that position is recorded already.
             if (view == null)
             {
                 view = LayoutInflater.From(mContext).Inflate(Resource.Layout.listorderAddItemRow, null, false);
@@ -183,11 +184,16 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
                 holder.edtxtQty = view.FindViewById<EditText>(Resource.Id.ItemQty);
                 
-                editTextHolder[editTextCounter] = holder.edtxtQty;
+                if (!editTextHolderPositionList.Contains(position))
+                {
+                    editTextHolder[editTextCounter] = holder.edtxtQty;
 
-                editTextHolderPosition[editTextCounter] = position;
+                    editTextHolderPosition[editTextCounter] = position;
 
-                editTextCounter++;
+                    editTextCounter++;
+
+                    editTextHolderPositionList.Add(position);
+                }
 
                 holder.edtxtQty.SetOnTouchListener(this);
 
@@ -210,8 +216,8 @@ namespace ObnoRo.Android.Screens.OrderScreen
                     foucsVeryFirstElement = true;
                 }
 
-                // A recycled box is recorded once per position, so revisiting a position doesn't
-                // use another array slot.
+                // A box is recorded once per position, so revisiting a position doesn't use
+                // another array slot.
                 if (!editTextHolderPositionList.Contains(position))
                 {
                     editTextHolder[editTextCounter] = holder.edtxtQty;
@@ -233,9 +239,8 @@ namespace ObnoRo.Android.Screens.OrderScreen
             }
 
 
-            // holder.pos is rebound on every GetView call. Handlers attached earlier to this
-            // holder therefore read and write the row now shown, not the one they were created
-            // for.
+            // holder.pos is rebound on every GetView call. The handler attached to this holder
+            // therefore reads and writes the row now shown, not the one it was created for.
             holder.pos = position;
 
             templateRow = mItems[position];
@@ -256,12 +261,13 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
             if (NewOrderItems != null)
             {
-                // A null entry passes this test, and Convert.ToDecimal(null) returns 0, so such a
-                // row shows "$0.00". Text that isn't a number throws here.
+                // A null entry passes this test and, like text that isn't a number (such as a
+                // lone "."), counts as 0, so such a row shows "$0.00".
                 if (templocal[holder.pos] != "")
                 {
                     Decimal price3 = Convert.ToDecimal(mItems[holder.pos].Price);
-                    Decimal qty3 = Convert.ToDecimal(templocal[holder.pos]);
+                    Decimal qty3;
+                    Decimal.TryParse(templocal[holder.pos], out qty3);
                     string temporary3 = "$" + String.Format("{0:0.00}", Math.Round((price3 * qty3), 2));
                     // Totals of nine characters or more are cut to "$" plus five characters and
                     // "...". For example, "$12345.67" becomes "$12345...".
@@ -278,7 +284,9 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 }
             }
 
-            ((EditText)holder.edtxtQty).AfterTextChanged += (object sender, global::Android.Text.AfterTextChangedEventArgs args) =>
+            // The handler of the previous bind is removed first, so a recycled box runs one.
+            ((EditText)holder.edtxtQty).AfterTextChanged -= holder.qtyChanged;
+            holder.qtyChanged = (object sender, global::Android.Text.AfterTextChangedEventArgs args) =>
             {
                 double parsedValue;
                 // Skips the change that comes from restoring templocal into the box on rebind, so
@@ -328,11 +336,10 @@ namespace ObnoRo.Android.Screens.OrderScreen
                             }
                         }
 
-                        // With NewOrderItems null, this Add throws even though the surrounding
-                        // code checks for null.
-                        NewOrderItems.Add(orderItem);
+                        // With NewOrderItems null (the constructor allows it) no line is kept.
                         if (NewOrderItems != null)
                         {
+                            NewOrderItems.Add(orderItem);
                             calculateTotalPriceAndTotalCount();
                         }
 
@@ -408,6 +415,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 }
 
             };
+            ((EditText)holder.edtxtQty).AfterTextChanged += holder.qtyChanged;
 
             return view;
         }
@@ -419,6 +427,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
             public TextView txtItemPrice { get; set; }
             public TextView txtItemTotalPrice { get; set; }
             public int pos;
+            public EventHandler<global::Android.Text.AfterTextChangedEventArgs> qtyChanged;
         }
 
     }

@@ -341,8 +341,11 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         selectedAccountID = data.GetStringExtra("accountID");
                         selectedAccountName = data.GetStringExtra("accountName");
                         // A new account means a different template. Setting tobeUpdated makes
-                        // OnResume fetch that account's rows.
+                        // OnResume fetch that account's rows; the lines entered for the old account
+                        // are dropped, so Save waits for a line of the new one.
                         tobeUpdated = true;
+                        orderItems.Clear();
+                        menuSaveButton.SetEnabled(false);
                         if (selectedAccountID != null || selectedAccountID != "")
                         {
                             fab.Enabled = true;
@@ -503,7 +506,17 @@ namespace ObnoRo.Android.Screens.OrderScreen
         {
             ProgressDialog pdg = ProgressDialog.Show(this, "Please wait...", "Loading Order template...", true);
 
-            TemplateGetResponse result = await service.Get(LoginDialogViewController.appCont.Server, selectedAccountID);
+            TemplateGetResponse result;
+            try
+            {
+                result = await service.Get(LoginDialogViewController.appCont.Server, selectedAccountID);
+            }
+            catch (Exception)
+            {
+                pdg.Dismiss();
+                showError("Internet Network is not available. Please try again.");
+                return false;
+            }
             if (result.Success)
             {
                 templateRows = new List<TemplateRow>();
@@ -515,7 +528,9 @@ namespace ObnoRo.Android.Screens.OrderScreen
                     }
                 }
                     
-                if (templateRows != null && templateRows.Count > 0)
+                // The adapter is built even for an empty template, so no rows of an earlier
+                // account stay on the list.
+                if (templateRows != null)
                 {
                     arrTemp = new string[templateRows.Count];
                     adapter = new OrderAddItemListViewItemAdapter(this, templateRows, arrTemp, orderItems, ref txtTotalItemCount, ref txtTotalPrice, ref mToolbar, ref menuSaveButton, ref txtDeliveryDate);
@@ -574,6 +589,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                     }
                 }
 
+                ProgressDialog pdg = null;
                 try
                 {
                     if (!Helper.Common.CheckInternetConnection())
@@ -590,7 +606,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         return false;
                     }
 
-                    ProgressDialog pdg = ProgressDialog.Show(this, "Please wait...", "Posting order...", true);
+                    pdg = ProgressDialog.Show(this, "Please wait...", "Posting order...", true);
 
                     var documentService = new DocumentService(LoginDialogViewController.appCont);
 
@@ -637,8 +653,12 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         return false;
                     }
                 }
-                catch (System.Net.WebException)
+                catch (Exception)
                 {
+                    if (pdg != null)
+                    {
+                        pdg.Dismiss();
+                    }
                     showError("Internet Network is not available. Please try again.");
                     return false;
                 }
@@ -651,6 +671,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
         private async Task<bool> checkDeliveryDate()
         {
+            ProgressDialog pdg = null;
             try
             {
                 if (!Helper.Common.CheckInternetConnection())
@@ -660,7 +681,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 }
 
                 var docSvc = new DocumentService(LoginDialogViewController.appCont);
-                ProgressDialog pdg = ProgressDialog.Show(this, "Please wait...", "Checking delivery date...", true);
+                pdg = ProgressDialog.Show(this, "Please wait...", "Checking delivery date...", true);
 
                 var server = LoginDialogViewController.appCont.Server;
                 var selectedDate = txtDeliveryDate.Text;
@@ -717,6 +738,10 @@ namespace ObnoRo.Android.Screens.OrderScreen
             }
             catch (System.Net.WebException)
             {
+                if (pdg != null)
+                {
+                    pdg.Dismiss();
+                }
                 showError("Internet Network is not available. Please try again.");
                 return false;
             }

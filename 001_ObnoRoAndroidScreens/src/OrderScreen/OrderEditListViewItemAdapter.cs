@@ -84,9 +84,8 @@ namespace ObnoRo.Android.Screens.OrderScreen
             isScrollonFocusFirst = false;
             if ((items != null) && (items.Count > 0))
             {
-                // Fixed size with 20 spare slots. editTextCounter grows with every inflated view
-                // and every newly seen recycled position, and nothing here bounds it against the
-                // array length.
+                // Fixed size with 20 spare slots. editTextCounter grows with every newly seen
+                // position only, so it never passes the item count.
                 editTextHolder = new EditText[items.Count + 20];
                 editTextHolderPosition = new int[items.Count + 20];
             }
@@ -178,6 +177,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
             public TextView txtItemTotalPrice { get; set; }
 
             public int pos;
+            public EventHandler<global::Android.Text.AfterTextChangedEventArgs> qtyChanged;
         }
         /// <summary>
         /// Rows are recycled: the holder is stored in view.Tag, and all displayed values are
@@ -201,9 +201,13 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 holder.txtItemTotalPrice = view.FindViewById<TextView>(Resource.Id.txtItemTotalPrice);
                 view.Tag = holder;
 
-                editTextHolder[editTextCounter] = holder.edtxtQty;
-                editTextHolderPosition[editTextCounter] = position;
-                editTextCounter++;
+                if (!editTextHolderPositionList.Contains(position))
+                {
+                    editTextHolder[editTextCounter] = holder.edtxtQty;
+                    editTextHolderPosition[editTextCounter] = position;
+                    editTextCounter++;
+                    editTextHolderPositionList.Add(position);
+                }
            
             }
             else
@@ -218,9 +222,8 @@ namespace ObnoRo.Android.Screens.OrderScreen
                     holder.edtxtQty.RequestFocus();
                     foucsVeryFirstElement = true;
                 }
-                // The position list is only checked and filled for recycled views. Positions
-                // recorded when a view is first inflated are not added to it, so they can be
-                // recorded a second time later.
+                // The position list is checked and filled for inflated and recycled views alike,
+                // so each position is recorded once.
                 if (!editTextHolderPositionList.Contains(position))
                 {
                     editTextHolder[editTextCounter] = holder.edtxtQty;
@@ -259,9 +262,8 @@ namespace ObnoRo.Android.Screens.OrderScreen
                     decimal q;
                     if (templocal[viewholder.pos] != null)
                     {
-                        // Convert.ToDecimal throws on text that is not numeric; only "" and null
-                        // are guarded against here.
-                        q = Convert.ToDecimal(templocal[viewholder.pos]);
+                        // Text that is not numeric (such as a lone ".") counts as 0.
+                        decimal.TryParse(templocal[viewholder.pos], out q);
                     }
                     else {
                         q = 0.00m;
@@ -281,10 +283,11 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 }
 
             }
-            // A new handler is added on every bind without removing the old ones, so a recycled
-            // EditText runs one handler per earlier bind. Each handler reads viewholder.pos at the
-            // moment it runs, which is the current position.
-            viewholder.edtxtQty.AfterTextChanged += (sender, args) =>
+            // The handler of the previous bind is removed before the new one is added, so a
+            // recycled EditText runs one handler. It reads viewholder.pos at the moment it runs,
+            // which is the current position.
+            viewholder.edtxtQty.AfterTextChanged -= viewholder.qtyChanged;
+            viewholder.qtyChanged = (sender, args) =>
             {
 
                 // Rebinding sets Text equal to templocal, so this comparison skips the rebind and
@@ -345,9 +348,11 @@ namespace ObnoRo.Android.Screens.OrderScreen
                                 NewOrderItems.Remove(itemSelected);
                             }
                         }
-                        // NewOrderItems must not be null at this point; the null check above only
-                        // protects the lookup.
-                        NewOrderItems.Add(newLineItemOrderDetail);
+                        // With NewOrderItems null (the constructor allows it) no line is kept.
+                        if (NewOrderItems != null)
+                        {
+                            NewOrderItems.Add(newLineItemOrderDetail);
+                        }
                         if (!changeMade)
                         {
                             // The Save button is enabled and "*" is added to the title only once;
@@ -405,6 +410,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                     }
                 }
             };
+            viewholder.edtxtQty.AfterTextChanged += viewholder.qtyChanged;
             return view;
         }    
     }

@@ -370,7 +370,17 @@ namespace ObnoRo.Android.Screens.OrderScreen
             var progress = ProgressDialog.Show(this, "Please wait...", "Loading Order Items...", true);
 
             DocumentService documentDetailService = new DocumentService(LoginScreen.LoginDialogViewController.appCont);
-            DocumentDetailsResponse documentDetailResp = await documentDetailService.Details(LoginScreen.LoginDialogViewController.appCont.Server, this.documentId);
+            DocumentDetailsResponse documentDetailResp;
+            try
+            {
+                documentDetailResp = await documentDetailService.Details(LoginScreen.LoginDialogViewController.appCont.Server, this.documentId);
+            }
+            catch (Exception)
+            {
+                progress.Dismiss();
+                showError("Internet Network is not available. Please try again.");
+                return false;
+            }
 
             if (documentDetailResp.Success)
             {
@@ -694,12 +704,13 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
         private async Task<bool> checkDeliveryDate()
         {
+            ProgressDialog progress = null;
             try
             {
 
                 DocumentService documentService = new DocumentService(LoginScreen.LoginDialogViewController.appCont);
 
-                var progress = ProgressDialog.Show(this, "Please wait...", "Checking delivery date...", true);
+                progress = ProgressDialog.Show(this, "Please wait...", "Checking delivery date...", true);
                 string server = LoginScreen.LoginDialogViewController.appCont.Server;
                 string deliveryDateString = this.FindViewById<EditText>(Resource.Id.editDocDetailDeliveryDate).Text;
                 DateTime deliveryDate = DateTime.ParseExact(deliveryDateString, "dd/MM/yyyy", null);
@@ -751,6 +762,10 @@ namespace ObnoRo.Android.Screens.OrderScreen
             }
             catch (WebException)
             {
+                if (progress != null)
+                {
+                    progress.Dismiss();
+                }
                 this.showError("Internet Network is not available. Please try again.");
                 return false;
             }

@@ -122,6 +122,7 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
             int reconnectAttempt = 1;
             if (strImageUrl != null && strImageUrl != string.Empty)
             {
+            retry:
                 try
                 {
                     if (Helper.Common.CheckInternetConnection())
@@ -133,7 +134,7 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
                     if (reconnectAttempt < 3)
                     {
                         reconnectAttempt++;
-                        setSupplierLogoImage(strImageUrl);
+                        goto retry;
                     }
                     else
                         showError("Request timed out. Menu Image could not be downloaded.");

@@ -23,7 +23,7 @@ namespace ObnoRo.Common.Extensions {
         }
 
         public static DateTime ToAUSEasternStandardTime(this DateTime value) {
-            return value.ToUniversalTime().AddHours(11);
+            return value.ToUniversalTime().AddHours(10);
         }
 
         public static DateTime ToAUSEasternStandardTime(this DateTime? value, DateTime defaultIfNull) {
