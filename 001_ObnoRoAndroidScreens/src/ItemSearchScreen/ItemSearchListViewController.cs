@@ -246,8 +246,9 @@ namespace ObnoRo.Android.Screens.ItemSearchScreen
                         var response = await itemService.Search(serverUrl, accountID, txtSearch.Text);
                         if (response.Success)
                         {
-                            items = new List<Item>();
-                            foreach (var item in response.Items ?? new List<Item>())
+                            if (response.Items != null)
+                            { items = new List<Item>(); }
+                            foreach (var item in response.Items)
                             {
                                 items.Add(item);
                             }

@@ -194,14 +194,14 @@ namespace ObnoRo.Android.Screens.LoginScreen
                     return false;
                 }
             }
-            catch (Exception webEx)
+            catch (Exception ex)
             {
                 if (progressDialog != null)
                 {
                     progressDialog.Dismiss();
                 }
 
-                showError(webEx.Message.ToString());
+                showError(ex.Message.ToString());
 
                 return false;
             }

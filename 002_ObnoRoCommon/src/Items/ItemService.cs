@@ -12,6 +12,7 @@ namespace ObnoRo.Common.Items {
             request.AccountId = accountId;
             request.Keywords = keywords;
             var response = await PostAsync<ItemSearchResponse>(server, "items/search", request);
+            response.Items = EnsureEmptyCollection(response.Items);
             return response;
         }
     }
