@@ -1,4 +1,4 @@
-// Stand-in for the supplier's web service: the calls 002_ObnoRoCommon's clients make, answered from seed.json kept in memory.
+// Stand-in for the supplier's web service: the calls ObnoRo.Common's clients make, answered from seed.json kept in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
