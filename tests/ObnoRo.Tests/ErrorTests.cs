@@ -3,7 +3,7 @@ using Xunit;
 
 namespace ObnoRo.Tests
 {
-    /// <summary>The refusals that the jobs rest on, through the app's screens.</summary>
+    /// <summary>The refusals that the app rests on, through the app's screens.</summary>
     public class ErrorTests
     {
         const string Short = "Please enter at least 3 characters to perform search.";

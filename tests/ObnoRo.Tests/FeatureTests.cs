@@ -9,13 +9,13 @@ using AppContext = ObnoRo.Android.Screens.Helper.AppContext;
 
 namespace ObnoRo.Tests
 {
-    /// <summary>One test for each job of PLAN.md, through the app's screens as a user types.</summary>
-    public class JobTests
+    /// <summary>One test for each thing the app does, through its screens as a user types (the last through the library).</summary>
+    public class FeatureTests
     {
         static readonly string NL = Environment.NewLine;
 
         [Fact]
-        public void Job01_LoginsNewestFirstWithCutTitleSmartDateAndLogo()
+        public void LoginsNewestFirstWithCutTitleSmartDateAndLogo()
         {
             var s = App.Run(App.AddLogin("Corner Deli ordering login", "customer", "customer123"), App.AddLogin("Admin", "admin", "admin123"),
                 "item lstLogins 1", "menu home", "tap wtbar_signout_text");
@@ -31,7 +31,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job02_AddLoginRefusesEmptyFieldsThenSaves()
+        public void AddLoginRefusesEmptyFieldsThenSaves()
         {
             const string add = "tap buttonLgnListItmEdtDialog_btnAddLogin";
             var s = App.Run("tap fab", add, "type edittextlogintitle Deli", add, "type edittextloginserver demo", add,
@@ -46,7 +46,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job03_EditLogin()
+        public void EditLogin()
         {
             var s = App.Run(App.AddLogin("Deli", "customer", "customer123"), "hold lstLogins 0", "choose Edit",
                 "type edittextlogintitle Corner Deli", "tap buttonLgnListItmEdtDialog_btnAddLogin");
@@ -60,7 +60,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job04_DeleteLoginAfterConfirmation()
+        public void DeleteLoginAfterConfirmation()
         {
             var s = App.Run(App.AddLogin("Deli", "customer", "customer123"), "hold lstLogins 0", "choose Delete", "choose No",
                 "hold lstLogins 0", "choose Delete", "choose Yes");
@@ -70,7 +70,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job05_SignInWithStoredPassword()
+        public void SignInWithStoredPassword()
         {
             var s = App.Run(App.SignIn("admin"));
             Assert.Contains("== TabbedMenuViewController: Orders", s[^1]);
@@ -78,7 +78,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job06_SignInThroughPasswordDialog()
+        public void SignInThroughPasswordDialog()
         {
             var s = App.Run(App.AddLogin("Harbour", "parent", null), "item lstLogins 0", "type password parent123", "tap btnLogin");
             Assert.Contains("[dialog] Login" + NL + "  password: \"\"", App.At(s, "item lstLogins 0"));
@@ -87,7 +87,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job07_MainMenuShowsSessionAndDrawerSwitchesScreens()
+        public void MainMenuShowsSessionAndDrawerSwitchesScreens()
         {
             var s = App.Run(App.SignIn("admin"), "menu home", "item wtbar_left_drawer 1", "menu home", "item wtbar_left_drawer 2");
             var drawer = App.At(s, "menu home");
@@ -104,7 +104,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job08_SignOutReturnsToLogins()
+        public void SignOutReturnsToLogins()
         {
             var s = App.Run(App.SignIn("customer"), "menu home", "tap wtbar_signout_text");
             Assert.Contains("== LoginListViewController", s[^1]);
@@ -112,7 +112,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job09_OrdersListOpensAnOrderAndCreatesOne()
+        public void OrdersListOpensAnOrderAndCreatesOne()
         {
             var s = App.Run(App.SignIn("customer"), "item ordersListView 0", "back", "tap ordersFab");
             var orders = App.At(s, "item lstLogins 0");
@@ -125,7 +125,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job10_CreateOrderForPickedAccountWithEditedLineAndDate()
+        public void CreateOrderForPickedAccountWithEditedLineAndDate()
         {
             var day = App.DeliveryDay();
             var s = App.Run(App.SignIn("admin"), "tap ordersFab", "tap accountName", "type txtSearch kiosk", "search txtSearch", "item mList 0",
@@ -166,7 +166,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job11_EditOrderMarksChangeAsksOnBackAndSaves()
+        public void EditOrderMarksChangeAsksOnBackAndSaves()
         {
             var s = App.Run(App.SignIn("customer"), "item ordersListView 0", "type listView1:0/edtxtQty 9",
                 "type listView1:1/edtxtQty .", "scroll listView1 0", "type listView1:1/edtxtQty 3", "back", "choose No",
@@ -188,7 +188,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job12_DocumentsFilteredByTypeAndDateThenOpened()
+        public void DocumentsFilteredByTypeAndDateThenOpened()
         {
             var s = App.Run(App.SignIn("customer"), "menu home", "item wtbar_left_drawer 1", "menu action_search", "check filterCreditNotes off",
                 "type filterFromDate " + App.Shown(DateTime.Today.AddDays(-10)), "type filterToDate " + App.Shown(DateTime.Today.AddDays(5)),
@@ -206,7 +206,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job13_DocumentDetailsShowHeaderAndLines()
+        public void DocumentDetailsShowHeaderAndLines()
         {
             var s = App.Run(App.SignIn("customer"), "menu home", "item wtbar_left_drawer 1", "item documentsListView 4");
             Assert.Contains("toolbar \"Document Details (IN1003)\"", s[^1]);
@@ -220,7 +220,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job14_TemplateOfPickedAccountAddsAndRemovesARow()
+        public void TemplateOfPickedAccountAddsAndRemovesARow()
         {
             var s = App.Run(App.SignIn("admin"), "menu home", "item wtbar_left_drawer 2", "tap templateAccountName", "type txtSearch kiosk",
                 "search txtSearch", "item mList 0", "tap templateFab", "type search oni", "search search", "item itemsListView 0",
@@ -235,7 +235,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job15_AccountSearchListsActiveThenInactiveAndReturnsThePick()
+        public void AccountSearchListsActiveThenInactiveAndReturnsThePick()
         {
             var s = App.Run(App.SignIn("admin"), "menu home", "item wtbar_left_drawer 1", "menu action_search", "tap filterAccountName",
                 "type txtSearch harb", "search txtSearch", "item mList 2", "tap filterSearch");
@@ -250,7 +250,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job16_ItemSearchShowsPriceAndQualityAndReturnsThePick()
+        public void ItemSearchShowsPriceAndQualityAndReturnsThePick()
         {
             var s = App.Run(App.SignIn("customer"), "tap ordersFab", "tap SaveOrderFAB", "type search oni", "search search", "item itemsListView 0");
             var found = App.At(s, "search search");
@@ -262,7 +262,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job17_HelpShowsItsText()
+        public void HelpShowsItsText()
         {
             var s = App.Run(App.SignIn("customer"), "menu home", "item wtbar_left_drawer 3");
             Assert.Contains("wtbar_toolbar: toolbar \"Help\"", s[^1]);
@@ -270,7 +270,7 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job18_TermsAndConditionsShowTheirText()
+        public void TermsAndConditionsShowTheirText()
         {
             var s = App.Run(App.SignIn("customer"), "menu home", "item wtbar_left_drawer 4");
             Assert.Contains("wtbar_toolbar: toolbar \"Terms and Conditions\"", s[^1]);
@@ -278,14 +278,14 @@ namespace ObnoRo.Tests
         }
 
         [Fact]
-        public void Job19_BackOnLoginsEndsTheApp()
+        public void BackOnLoginsEndsTheApp()
         {
             var s = App.Run("back", "show");
             Assert.Equal("back" + NL + "app ended" + NL, s[^1]);
         }
 
         [Fact]
-        public async Task Job20_DocumentServiceDeleteRemovesADocument()
+        public async Task DocumentServiceDeleteRemovesADocument()
         {
             Assert.NotNull(App.Url);
             var login = await new AuthenticationService(new AppContext("", "admin", "")).Login("demo", "admin", "admin123");
