@@ -33,7 +33,7 @@ namespace ObnoRo.Common {
 
                 return JsonConvert.DeserializeObject<TServiceResponse>(responseJson, serializerSettings);
             } catch (WebException ex) {
-				if (ex.Status.ToString() == "NameResolutionFailure"){
+				if (ex.Status == WebExceptionStatus.NameResolutionFailure){
                 	return CreateErrorResponse<TServiceResponse>("The server does not exist. Please contact your supplier for the correct server name.");
 				}            
                 return CreateErrorResponse<TServiceResponse>(ex.Message);

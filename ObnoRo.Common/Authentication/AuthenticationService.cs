@@ -9,8 +9,7 @@ namespace ObnoRo.Common.Authentication {
             var request = CreateRequest<LoginRequest>();
             request.Username = username;
             request.Password = password;
-            var response = await PostAsync<LoginResponse>(server, "authentication/login", request);
-            return response;
+            return await PostAsync<LoginResponse>(server, "authentication/login", request);
         }
     }
 }

@@ -17,13 +17,12 @@ namespace ObnoRo.Common.Documents
         {
             get
             {
-                var response = new DocumentDetailsResponse()
+                return new DocumentDetailsResponse()
                 {
                     HasDocument = false,
                     Header = null,
                     Rows = Enumerable.Empty<DocumentRow>()
                 };
-                return response;
             }
         }
     }

@@ -16,8 +16,7 @@ namespace ObnoRo.Common.Documents
             {
                 return null;
             }
-            var account = JsonConvert.DeserializeObject<Account>(draft.AccountJson);
-            return account;
+            return JsonConvert.DeserializeObject<Account>(draft.AccountJson);
         }
 
         /// <summary>
@@ -29,8 +28,7 @@ namespace ObnoRo.Common.Documents
             {
                 return null;
             }
-            var items = JsonConvert.DeserializeObject<IEnumerable<DocumentEditingLine>>(draft.ItemsJson);
-            return items;
+            return JsonConvert.DeserializeObject<IEnumerable<DocumentEditingLine>>(draft.ItemsJson);
         }
 
         public static void SetAccount(this DocumentDraft draft, Account account)

@@ -66,8 +66,7 @@ namespace ObnoRo.Common.Documents
             var request = CreateRequest<CheckDeliveryDateRequest>();
             request.AccountId = accountId;
             request.DeliveryDate = deliveryDate;
-            var response = await PostAsync<CheckDeliveryDateResponse>(server, "documents/checkdeliverydate", request);
-            return response;
+            return await PostAsync<CheckDeliveryDateResponse>(server, "documents/checkdeliverydate", request);
         }
 
         /// <summary>
@@ -80,8 +79,7 @@ namespace ObnoRo.Common.Documents
             request.DocumentType = documentType;
             request.DeliveryDate = deliveryDate;
             request.DocumentItems = items;
-            var response = await PostAsync<ServiceResponse>(server, "documents/create", request);
-            return response;
+            return await PostAsync<ServiceResponse>(server, "documents/create", request);
         }
 
         /// <summary>
@@ -96,8 +94,7 @@ namespace ObnoRo.Common.Documents
             request.DeliveryDate = deliveryDate.GetValueOrDefault();
             request.DeliveryDateHasChanged = deliveryDate.HasValue;
             request.DocumentItems = items;
-            var response = await PostAsync<ServiceResponse>(server, "documents/update", request);
-            return response;
+            return await PostAsync<ServiceResponse>(server, "documents/update", request);
         }
 
         /// <summary>
@@ -107,8 +104,7 @@ namespace ObnoRo.Common.Documents
         {
             var request = CreateRequest<DocumentDetailsRequest>();
             request.DocumentId = documentId;
-            var response = await PostAsync<ServiceResponse>(server, "documents/delete", request);
-            return response;
+            return await PostAsync<ServiceResponse>(server, "documents/delete", request);
         }
     }
 }

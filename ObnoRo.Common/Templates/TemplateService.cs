@@ -19,8 +19,7 @@ namespace ObnoRo.Common.Templates {
         public async Task<ServiceResponse> RemoveItem(string server, string templateRowId) {
             var request = CreateRequest<TemplateRemoveItemRequest>();
             request.TemplateRowId = templateRowId;
-            var response = await PostAsync<ServiceResponse>(server, "templates/removeitem", request);
-            return response;
+            return await PostAsync<ServiceResponse>(server, "templates/removeitem", request);
         }
 
         /// <summary>
@@ -33,8 +32,7 @@ namespace ObnoRo.Common.Templates {
             var request = CreateRequest<TemplateAddItemRequest>();
             request.AccountId = accountId;
             request.ItemId = itemId;
-            var response = await PostAsync<ServiceResponse>(server, "templates/additem", request);
-            return response;
+            return await PostAsync<ServiceResponse>(server, "templates/additem", request);
         }
     }
 }
