@@ -15,11 +15,11 @@ namespace ObnoRo.Android.Screens.AccountSearchScreen
     {
         public List<Account> mAccounts;
         Context mContext;
-        bool active, inactive;
+        bool activeHeaderShown, inactiveHeaderShown;
         /// <summary>
         /// -1 means no row has yet been chosen to carry the header for that group.
         /// </summary>
-        int activePosition = -1, inActiveposition = -1;
+        int activePosition = -1, inactivePosition = -1;
 
         public AccountSearchListItemAdapter(Context context, List<Account> accounts) : base()
         {
@@ -58,26 +58,26 @@ namespace ObnoRo.Android.Screens.AccountSearchScreen
             // The first active row drawn takes the header and keeps it on redraw via
             // activePosition; this relies on the first row drawn being the first of its group,
             // which holds when drawing starts at the top.
-            if ((mAccounts[position].IsActive.Equals(true) && !active) ||
-                ((mAccounts[position].IsActive.Equals(true)) && position == activePosition))
+            if ((mAccounts[position].IsActive && !activeHeaderShown) ||
+                (mAccounts[position].IsActive && position == activePosition))
             {
                 header.Visibility = ViewStates.Visible;
                 header.Text = "Active";
-                active = true;
+                activeHeaderShown = true;
                 activePosition = position;
             }
-            else if ((mAccounts[position].IsActive.Equals(false) && !inactive) ||
-                mAccounts[position].IsActive.Equals(false) && position == inActiveposition)
+            else if ((!mAccounts[position].IsActive && !inactiveHeaderShown) ||
+                !mAccounts[position].IsActive && position == inactivePosition)
             {
                 header.Visibility = ViewStates.Visible;
                 header.Text = "Inactive";
-                inactive = true;
-                inActiveposition = position;
+                inactiveHeaderShown = true;
+                inactivePosition = position;
             }
 
             TextView accountListItemName = row.FindViewById<TextView>(Resource.Id.accountListItemTitle);
-            var accountName = mAccounts[position];
-            accountListItemName.Text = accountName.Name;
+            var account = mAccounts[position];
+            accountListItemName.Text = account.Name;
 
             return row;
 

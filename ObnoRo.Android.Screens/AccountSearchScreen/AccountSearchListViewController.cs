@@ -104,26 +104,26 @@ namespace ObnoRo.Android.Screens.AccountSearchScreen
         {
             // Position indexes the accounts list the adapter was built from, so list order and
             // adapter order must match.
-            if (accounts.ToArray()[e.Position].IsActive.Equals(true))
+            if (accounts[e.Position].IsActive)
             {
                 Intent intent = null;
                 if (Parent == Helper.Common.parentOrderCreateViewController)
                 {
                     intent = new Intent(this, typeof(OrderCreateViewController));
-                    intent.PutExtra("accountID", accounts.ToArray()[e.Position].AccountId);
-                    intent.PutExtra("accountName", accounts.ToArray()[e.Position].Name);
+                    intent.PutExtra("accountID", accounts[e.Position].AccountId);
+                    intent.PutExtra("accountName", accounts[e.Position].Name);
                 }
                 else if (Parent == Helper.Common.parentDocumentFilterViewController)
                 {
                     intent = new Intent(this, typeof(DocumentFilterViewController));
-                    DocumentFilterViewController.selectedAccountID = accounts.ToArray()[e.Position].AccountId;
-                    DocumentFilterViewController.selectedAccountName = accounts.ToArray()[e.Position].Name;
+                    DocumentFilterViewController.selectedAccountID = accounts[e.Position].AccountId;
+                    DocumentFilterViewController.selectedAccountName = accounts[e.Position].Name;
                 }
                 else if (Parent == Helper.Common.parentTemplateListViewController)
                 {
                     intent = new Intent(this, typeof(TemplateListViewController));
-                    TemplateListViewController.selectedAccountID = accounts.ToArray()[e.Position].AccountId;
-                    TemplateListViewController.selectedAccountName = accounts.ToArray()[e.Position].Name;
+                    TemplateListViewController.selectedAccountID = accounts[e.Position].AccountId;
+                    TemplateListViewController.selectedAccountName = accounts[e.Position].Name;
                 }
 
                 SetResult(Result.Ok, intent);
@@ -147,26 +147,26 @@ namespace ObnoRo.Android.Screens.AccountSearchScreen
                 if (Helper.Common.CheckInternetConnection())
                 {
                     txtNoItemFound.Visibility = ViewStates.Gone;
-                    EditText mSearchText = FindViewById<EditText>(Resource.Id.txtSearch);
+                    EditText searchText = FindViewById<EditText>(Resource.Id.txtSearch);
                     // An empty search box means no request, no dialog and no list change.
-                    if (mSearchText != null && mSearchText.Text != "")
+                    if (searchText != null && searchText.Text != "")
                     {
                         loadingDialog = ProgressDialog.Show(this, "Please wait...", "Loading Accounts...", true);
                         var accountService = new AccountService(LoginDialogViewController.appCont);
 
-                        var serverReturnArgs = await accountService.List(LoginDialogViewController.appCont.Server, LoginDialogViewController.appCont.UserAccountId.ToString(),
-                                                                                 mSearchText.Text == string.Empty ? null : mSearchText.Text, 0);
+                        var response = await accountService.List(LoginDialogViewController.appCont.Server, LoginDialogViewController.appCont.UserAccountId.ToString(),
+                                                                                 searchText.Text == string.Empty ? null : searchText.Text, 0);
 
                         // Every path that shows loadingDialog must dismiss it, the catch below
                         // included.
-                        if (serverReturnArgs.Success)
+                        if (response.Success)
                         {
-                            if (serverReturnArgs.Accounts != null)
+                            if (response.Accounts != null)
                             {
                                 int count = 0;
                                 // Only tests whether the sequence has at least one item; the loop
                                 // stops after the first.
-                                foreach (var x in serverReturnArgs.Accounts)
+                                foreach (var x in response.Accounts)
                                 {
                                     count++;
                                     break;
@@ -175,17 +175,17 @@ namespace ObnoRo.Android.Screens.AccountSearchScreen
                                 if (count > 0)
                                 {
 
-                                    List<Account> accountInActive = new List<Account>();
+                                    List<Account> inactiveAccounts = new List<Account>();
 
 
 
-                                    if (serverReturnArgs.Accounts != null)
+                                    if (response.Accounts != null)
                                     {
                                         // The list is rebuilt for each reply so results from an
                                         // earlier search are never mixed in.
                                         accounts = new List<Account>();
                                     }
-                                    foreach (var item in serverReturnArgs.Accounts)
+                                    foreach (var item in response.Accounts)
                                     {
                                         if (item.IsActive)
                                         {
@@ -193,16 +193,16 @@ namespace ObnoRo.Android.Screens.AccountSearchScreen
                                         }
                                         else
                                         {
-                                            accountInActive.Add(item);
+                                            inactiveAccounts.Add(item);
                                         }
                                     }
 
                                     // Inactive accounts are appended after all active ones; the
                                     // adapter's section headers rely on this order, e.g.
                                     // [A1,I1,A2] becomes [A1,A2,I1].
-                                    if (accountInActive.Count > 0)
+                                    if (inactiveAccounts.Count > 0)
                                     {
-                                        foreach (var item in accountInActive)
+                                        foreach (var item in inactiveAccounts)
                                         {
                                             accounts.Add(item);
                                         }
@@ -250,7 +250,7 @@ namespace ObnoRo.Android.Screens.AccountSearchScreen
                             listView.Adapter = adapter;
                             adapter.NotifyDataSetChanged();
 
-                            showError(serverReturnArgs.Error.ToString());
+                            showError(response.Error.ToString());
 
                             return false;
                         }
@@ -306,12 +306,12 @@ namespace ObnoRo.Android.Screens.AccountSearchScreen
         /// </summary>
         public void showError(String err)
         {
-            ErrorMessageCustomDialogView d = new ErrorMessageCustomDialogView();
+            ErrorMessageCustomDialogView dialog = new ErrorMessageCustomDialogView();
             Bundle bundle = new Bundle();
             bundle.PutString("ErrorMsg", err);
-            d.Arguments = bundle;
+            dialog.Arguments = bundle;
             var fragmentTransaction = this.FragmentManager.BeginTransaction();
-            d.Show(fragmentTransaction, "ErrorMsg");
+            dialog.Show(fragmentTransaction, "ErrorMsg");
         }
     }
 }

@@ -35,7 +35,7 @@ namespace ObnoRo.Android.Screens.DocumentScreen
         global::Android.Support.V7.Widget.Toolbar mToolbar;
 
         List<DocumentRow> documentDetail;
-        string DocumentDetailID;
+        string documentId;
 
         DocumentDetailItemListItemAdapter adapter;
         ListView listView;
@@ -49,7 +49,7 @@ namespace ObnoRo.Android.Screens.DocumentScreen
             mToolbar.Title = "Document Details";
             SetSupportActionBar(mToolbar);
 
-            // This must run before OnResume, because the load reads DocumentDetailID.
+            // This must run before OnResume, because the load reads documentId.
             getIntentValues();
 
             listView = FindViewById<ListView>(Resource.Id.DocumentDetailList);
@@ -59,7 +59,7 @@ namespace ObnoRo.Android.Screens.DocumentScreen
 
         public void getIntentValues()
         {
-            DocumentDetailID = Intent.GetStringExtra("documentHeader");
+            documentId = Intent.GetStringExtra("documentHeader");
         }
 
         void ListView_ItemClick(object sender, ListView.ItemClickEventArgs e)
@@ -103,13 +103,13 @@ namespace ObnoRo.Android.Screens.DocumentScreen
                 if (Helper.Common.CheckInternetConnection())
                 {
 
-                    var OrderListView = FindViewById<TextView>(Resource.Id.OrderListCurrentMonthTextView);
-                    var CustomerNameView = FindViewById<TextView>(Resource.Id.CustomerName);
-                    var DeliveryDate = FindViewById<TextView>(Resource.Id.DeliveryDate);
+                    var customerNameView = FindViewById<TextView>(Resource.Id.OrderListCurrentMonthTextView);
+                    var deliveryDateView = FindViewById<TextView>(Resource.Id.CustomerName);
+                    var rowCountView = FindViewById<TextView>(Resource.Id.DeliveryDate);
                     var TotalView = FindViewById<TextView>(Resource.Id.Total);
 
                     var service = new DocumentService(LoginDialogViewController.appCont);
-                    var response = await service.Details(LoginDialogViewController.appCont.Server, DocumentDetailID);
+                    var response = await service.Details(LoginDialogViewController.appCont.Server, documentId);
 
 
 
@@ -118,9 +118,9 @@ namespace ObnoRo.Android.Screens.DocumentScreen
 
                         this.mToolbar.Title = "Document Details (" + response.Header.DocumentNumber + ")";
 
-                        OrderListView.Text = response.Header.CustomerName;
+                        customerNameView.Text = response.Header.CustomerName;
 
-                        CustomerNameView.Text = response.Header.DeliveryDate.Value.ToString("dd/MM/yyyy");
+                        deliveryDateView.Text = response.Header.DeliveryDate.Value.ToString("dd/MM/yyyy");
 
                         TotalView.Text ="$"+ response.Header.Total.ToString();
                         // The list is rebuilt on each load, so rows from an earlier load are not
@@ -135,7 +135,7 @@ namespace ObnoRo.Android.Screens.DocumentScreen
                             }
                         }
 
-                        DeliveryDate.Text = documentDetail.Count.ToString();
+                        rowCountView.Text = documentDetail.Count.ToString();
 
                         // The adapter is created on every load, so with zero rows the list shows
                         // none of an earlier load's rows.
@@ -235,29 +235,27 @@ namespace ObnoRo.Android.Screens.DocumentScreen
             if (view == null) // no view to re-use, create new
                 view = LayoutInflater.From(mContext).Inflate(Resource.Layout.DocumentListViewItemDetail, null);
 
-            var itemname1 = view.FindViewById<TextView>(Resource.Id.DocumentItemName);
-            var quantity1 = view.FindViewById<TextView>(Resource.Id.Quantity);
-            var unitqty1 = view.FindViewById<TextView>(Resource.Id.Price);
-            var totalprice1 = view.FindViewById<TextView>(Resource.Id.TotalPrice);
+            var itemNameView = view.FindViewById<TextView>(Resource.Id.DocumentItemName);
+            var quantityView = view.FindViewById<TextView>(Resource.Id.Quantity);
+            var priceView = view.FindViewById<TextView>(Resource.Id.Price);
+            var totalPriceView = view.FindViewById<TextView>(Resource.Id.TotalPrice);
 
 
-            var o = mItems[position];
+            var row = mItems[position];
 
 
-            itemname1.Text = " (" + o.Uom.ToString() + ") " + o.ItemName.ToString();
+            itemNameView.Text = " (" + row.Uom.ToString() + ") " + row.ItemName.ToString();
 
 
-            quantity1.Text = o.Quantity.ToString();
+            quantityView.Text = row.Quantity.ToString();
             // The unit price is rounded to 2 decimals, e.g. 3.456 with unit kg gives "$3.46/ kg".
-            unitqty1.Text = "$" + string.Format("{0:0.00}", Math.Round(o.Price, 2)) + "/ " + o.Uom;
-            Decimal o1 = o.Price;
+            priceView.Text = "$" + string.Format("{0:0.00}", Math.Round(row.Price, 2)) + "/ " + row.Uom;
+            Decimal price = row.Price;
             // Quantity is converted to decimal so the product is computed in decimal. For example,
             // 2.5 × 3.456 = 8.64, shown as "$8.64". The line total uses the unrounded price, not
             // the "$3.46" displayed above it.
-            Decimal o2 = Convert.ToDecimal(o.Quantity);
-            var totalpriceresult = "$" + string.Format("{0:0.00}", Math.Round(o1 * o2, 2));
-
-            totalprice1.Text = totalpriceresult;
+            Decimal quantity = Convert.ToDecimal(row.Quantity);
+            totalPriceView.Text = "$" + string.Format("{0:0.00}", Math.Round(price * quantity, 2));
 
             return view;
         }

@@ -64,7 +64,7 @@ namespace ObnoRo.Android.Screens.DocumentScreen
         /// Lists the signed-in user's documents of the filter's types and dates, narrowed to
         /// filterAccountId when it is set; null after an error, which is shown.
         /// </summary>
-        public static async Task<List<DocumentHeader>> listDocuments(TabbedMenuViewController menu, DocumentFilter f, string filterAccountId)
+        public static async Task<List<DocumentHeader>> listDocuments(TabbedMenuViewController menu, DocumentFilter documentFilter, string filterAccountId)
         {
             if (!Helper.Common.CheckInternetConnection())
             {
@@ -74,7 +74,7 @@ namespace ObnoRo.Android.Screens.DocumentScreen
             var progress = ProgressDialog.Show(menu, "Please wait...", "Loading Documents...", true);
             var service = new DocumentService(LoginDialogViewController.appCont);
             var response = await service.List(LoginDialogViewController.appCont.Server, LoginDialogViewController.appCont.UserAccountId,
-                f.Invoices, f.Orders, f.CreditNotes, f.Quotes, f.FromDate, f.ToDate, filterAccountId, 0);
+                documentFilter.Invoices, documentFilter.Orders, documentFilter.CreditNotes, documentFilter.Quotes, documentFilter.FromDate, documentFilter.ToDate, filterAccountId, 0);
             progress.Dismiss();
             if (!response.Success)
             {

@@ -65,18 +65,17 @@ namespace ObnoRo.Android.Screens.DocumentScreen
 
 
             var totalPriceTextView = view.FindViewById<TextView>(Resource.Id.DocumentTotal);
-            var documentNumber = view.FindViewById<TextView>(Resource.Id.DocumentNo);
+            var documentNumberView = view.FindViewById<TextView>(Resource.Id.DocumentNo);
             var DeliveryDateView = view.FindViewById<TextView>(Resource.Id.DocumentDeliveryDate);
             var CustomerNameView = view.FindViewById<TextView>(Resource.Id.DocumentClientName);
 			var typeView = view.FindViewById<TextView>(Resource.Id.DocumentType);
 
-            ObnoRo.Common.Documents.DocumentHeader o = mItems[position];
+            ObnoRo.Common.Documents.DocumentHeader document = mItems[position];
 
-            documentNumber.Text = o.DocumentNumber;
-            DeliveryDateView.Text = o.DeliveryDate.Value.ToSmartDateString();
+            documentNumberView.Text = document.DocumentNumber;
+            DeliveryDateView.Text = document.DeliveryDate.Value.ToSmartDateString();
 
-            var total = o.Total;
-            string totalresult = "$" + string.Format("{0:0.00}", Math.Round(total, 2));
+            string totalresult = "$" + string.Format("{0:0.00}", Math.Round(document.Total, 2));
             // Totals of 11 or more characters are cut to their first 7 characters plus "...". For
             // example, "$1234567.89" becomes "$123456...".
             if (totalresult.Length >= 11)
@@ -92,24 +91,24 @@ namespace ObnoRo.Android.Screens.DocumentScreen
             // always sees the customer name.
             if (LoginDialogViewController.isAdmin())
             {
-                companyName = o.CustomerName;
+                companyName = document.CustomerName;
             }
             else if (!LoginDialogViewController.isAdminorParent())
             {
                 // For these users, the title of the parent screen decides which name is shown. A
                 // title containing "Document" shows the supplier.
                 if (title.Contains("Document"))
-                    companyName = o.SupplierName;
+                    companyName = document.SupplierName;
                 else
-                    companyName = o.CustomerName;
+                    companyName = document.CustomerName;
             }
             else if (isSales)
             {
-                companyName = o.CustomerName;
+                companyName = document.CustomerName;
             }
             else
             {
-                companyName = o.SupplierName;
+                companyName = document.SupplierName;
             }
 
             // Names longer than 26 characters are cut to 23 characters plus "...", so the shown
@@ -119,14 +118,14 @@ namespace ObnoRo.Android.Screens.DocumentScreen
                 companyName = companyName.Substring(0, 23) + "...";
             }
             CustomerNameView.Text = companyName;
-			typeView.Text = o.Type;
+			typeView.Text = document.Type;
 
 			// Codes other than OR, IN and CR all get the quote badge.
-			if (o.Type.Equals ("OR")) {
+			if (document.Type.Equals ("OR")) {
 				typeView.SetBackgroundResource (Resource.Drawable.OrBlock);
-			} else if (o.Type.Equals ("IN")) {
+			} else if (document.Type.Equals ("IN")) {
 				typeView.SetBackgroundResource (Resource.Drawable.InBlock);
-			} else if (o.Type.Equals ("CR")) {
+			} else if (document.Type.Equals ("CR")) {
 				typeView.SetBackgroundResource (Resource.Drawable.CrBlock);
 			} else
 				typeView.SetBackgroundResource (Resource.Drawable.QuoteBlock);

@@ -155,19 +155,14 @@ namespace ObnoRo.Android.Screens.ItemSearchScreen
             {
                 if (Common.CheckInternetConnection())
                 {
-
-                    String Item_Id = item.ItemId;
-
-                    String account_Id = selectedAccountID;
-
                     Intent intent = null;
                     // Template path: the item is saved on the server first, and the screen closes
                     // only when that call succeeds; on failure it stays open with the error shown.
                     if (Parent == Common.parentTemplateListViewController)
                     {
-                        ServiceResponse response = await templateService.AddItem(LoginDialogViewController.appCont.Server, account_Id, Item_Id);
+                        ServiceResponse response = await templateService.AddItem(LoginDialogViewController.appCont.Server, selectedAccountID, item.ItemId);
 
-                        if (response.Success.Equals(true))
+                        if (response.Success)
                         {
                             intent = new Intent(this, typeof(TemplateListViewController));
                         }
@@ -209,7 +204,7 @@ namespace ObnoRo.Android.Screens.ItemSearchScreen
                     showError("Internet Network is not available. Please try again.");
                 }
             }
-            catch (System.Net.WebException wEx)
+            catch (System.Net.WebException)
             {
                 showError("Internet Network is not available. Please try again.");
 
@@ -301,7 +296,7 @@ namespace ObnoRo.Android.Screens.ItemSearchScreen
                     isPopulated = false;
                 }
             }
-            catch (System.Net.WebException wEx)
+            catch (System.Net.WebException)
             {
                 if (progressDialog != null)
                 {
