@@ -43,7 +43,7 @@ namespace ObnoRo.Android.Screens.DocumentScreen
             txtToDate.Text = filter.ToDate.HasValue ? filter.ToDate.Value.ToString("dd/MM/yyyy") : "";
 
             // Only admin and parent users may filter by another account.
-            txtAccountName.Enabled = LoginDialogViewController.isAdminorParent();
+            txtAccountName.Enabled = LoginDialogViewController.isAdminOrParent();
             txtAccountName.Click += (sender, e) => ((TabbedMenuViewController)Activity).setAccountToDocumentFilter();
             view.FindViewById<Button>(Resource.Id.filterSearch).Click += Search_Click;
             return view;

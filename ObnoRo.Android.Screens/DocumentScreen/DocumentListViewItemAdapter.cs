@@ -87,13 +87,13 @@ namespace ObnoRo.Android.Screens.DocumentScreen
 
             String companyName = "";
 
-            // The order of checks matters. isAdmin is tested before isAdminorParent, so an admin
+            // The order of checks matters. isAdmin is tested before isAdminOrParent, so an admin
             // always sees the customer name.
             if (LoginDialogViewController.isAdmin())
             {
                 companyName = document.CustomerName;
             }
-            else if (!LoginDialogViewController.isAdminorParent())
+            else if (!LoginDialogViewController.isAdminOrParent())
             {
                 // For these users, the title of the parent screen decides which name is shown. A
                 // title containing "Document" shows the supplier.

@@ -35,11 +35,11 @@ namespace ObnoRo.Android.Screens.Helper
         public static bool CheckInternetConnection()
         {
 
-            string CheckUrl = System.Environment.GetEnvironmentVariable("OBNORO_CHECK_URL") ?? "http://google.com";
+            string checkUrl = System.Environment.GetEnvironmentVariable("OBNORO_CHECK_URL") ?? "http://google.com";
 
             try
             {
-                HttpWebRequest iNetRequest = (HttpWebRequest)WebRequest.Create(CheckUrl);
+                HttpWebRequest iNetRequest = (HttpWebRequest)WebRequest.Create(checkUrl);
                 iNetRequest.Timeout = 5000;
                 WebResponse iNetResponse = iNetRequest.GetResponse();
                 iNetResponse.Close();

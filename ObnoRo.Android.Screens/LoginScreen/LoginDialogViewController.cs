@@ -23,7 +23,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
     {
         /// <summary>
         /// Session of the signed-in user, shared statically with the list screen and read by
-        /// isAdmin and isAdminorParent; it stays null until a login succeeds.
+        /// isAdmin and isAdminOrParent; it stays null until a login succeeds.
         /// </summary>
         public static AppContext appCont;
         View view;
@@ -50,7 +50,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
 
                 // Takes the first login whose Name equals the title; if none matches, indexing [0]
                 // throws, so titles are expected to be unique and present.
-                login = loginsList.ToList().ToList()[0];
+                login = loginsList.ToList()[0];
             }
 
             view = inflater.Inflate(Resource.Layout.DialogLoginDialog, container, false);
@@ -72,9 +72,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
         /// </summary>
         private async void Login_Click(object sender, EventArgs e)
         {
-            bool flag = await isLogin();
-
-            if (flag && flag)
+            if (await isLogin())
             {
                 Dismiss();
                 Intent i = new Intent(Activity, typeof(ObnoRo.Android.Screens.TabbedMenuScreen.TabbedMenuViewController));
@@ -152,10 +150,10 @@ namespace ObnoRo.Android.Screens.LoginScreen
                         // Makes sure the database exists before the login row is written back.
                         dbhelper.createdb();
 
-                        string success_msg = "";
+                        string errorMessage = "";
                         // Saves the logo and last access time on the login; the typed password is
                         // not copied onto it here.
-                        dbhelper.updateData(login,ref success_msg);
+                        dbhelper.updateData(login,ref errorMessage);
 
 
                         progressDialog.Dismiss();
@@ -201,7 +199,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
                     progressDialog.Dismiss();
                 }
 
-                showError(ex.Message.ToString());
+                showError(ex.Message);
 
                 return false;
             }
@@ -216,7 +214,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
 
             return appCont.IsAdmin;
         }
-        public static bool isAdminorParent()
+        public static bool isAdminOrParent()
         {
 
             return appCont.IsAdminOrParent;

@@ -21,7 +21,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
     public class LoginListItemEditDialogViewController : ActionBarActivity
     {
         Toolbar mToolbar;
-        private string parentActivityMessage;
+        private string editorMode;
         private string loginTitle;
         private EditText txtServerName;
         private EditText txtUserName;
@@ -49,15 +49,15 @@ namespace ObnoRo.Android.Screens.LoginScreen
             chkbxIsRememberPassword = FindViewById<global::Android.Widget.Switch>(Resource.Id.checkboxloginsaveloginnameandpassword);
 
             var buttonCaption = Intent.GetStringExtra("btn");
-            parentActivityMessage = "New";
+            editorMode = "New";
             if (buttonCaption.Equals("Edit"))
             {
                 loginTitle = Intent.GetStringExtra("loginTitle");
-                parentActivityMessage = "Edit";
+                editorMode = "Edit";
                 btn.Text = "Update";
                 populateControls();
             }
-            chkbxIsRememberPassword.Checked = parentActivityMessage == "New" || txtPassword.Text != "";
+            chkbxIsRememberPassword.Checked = editorMode == "New" || txtPassword.Text != "";
             txtPassword.Enabled = chkbxIsRememberPassword.Checked;
 
             chkbxIsRememberPassword.CheckedChange += chkbxIsRememberPassword_CheckedChange;
@@ -103,28 +103,28 @@ namespace ObnoRo.Android.Screens.LoginScreen
         {
             if (txtLoginTitle.Text.Equals(""))
             {
-                txtLoginTitle.SetError("Your login title cannot be empty", (Drawable)null);
+                txtLoginTitle.SetError("Your login title cannot be empty", null);
                 txtLoginTitle.RequestFocus();
             }
             else if (txtServerName.Text.Equals(""))
             {
-                txtServerName.SetError("Your Server Name cannot be empty", (Drawable)null);
+                txtServerName.SetError("Your Server Name cannot be empty", null);
                 txtServerName.RequestFocus();
             }
             else if (txtUserName.Text.Equals(""))
             {
-                txtUserName.SetError("Your User Name cannot be empty", (Drawable)null);
+                txtUserName.SetError("Your User Name cannot be empty", null);
                 txtUserName.RequestFocus();
             }
-            else if (txtPassword.Text.Equals("") && txtPassword.Enabled == true)
+            else if (txtPassword.Text.Equals("") && txtPassword.Enabled)
             {
-                txtPassword.SetError("Your Password cannot be empty", (Drawable)null);
+                txtPassword.SetError("Your Password cannot be empty", null);
                 txtPassword.RequestFocus();
             }
             else
             {
-                string username = txtServerName.Text;
-                string userId = txtUserName.Text;
+                string serverName = txtServerName.Text;
+                string username = txtUserName.Text;
                 string loginName = txtLoginTitle.Text;
                 string password = txtPassword.Text;
                 bool isRememberPassword = chkbxIsRememberPassword.Checked;
@@ -133,7 +133,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
                 dbh.createdb();
 
                 Login newLogin = new Login();
-                newLogin.Username = userId;
+                newLogin.Username = username;
                 if (isRememberPassword)
                 {
                     newLogin.Password = password;
@@ -143,13 +143,13 @@ namespace ObnoRo.Android.Screens.LoginScreen
                     newLogin.Password = "";
                 }
                 newLogin.Name = loginName;
-                newLogin.ServerIdentifier = username;
+                newLogin.ServerIdentifier = serverName;
                 string errorMessage = "";
-                if (parentActivityMessage == "Edit")
+                if (editorMode == "Edit")
                 {
                     newLogin.Id = editID;
                     bool isRowUpdated = dbh.updateData(newLogin, ref errorMessage);
-                    if (isRowUpdated.Equals(true))
+                    if (isRowUpdated)
                     {
                         Intent returnIntent = new Intent(this, typeof(LoginListViewController));
                         returnIntent.PutExtra("updated", isRowUpdated);

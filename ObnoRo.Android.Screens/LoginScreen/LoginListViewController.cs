@@ -56,7 +56,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
             
 
             fab = FindViewById<Clans.Fab.FloatingActionButton>(Resource.Id.fab);
-            fab.Click += login_Click;
+            fab.Click += newLogin_Click;
 
             AuthenticationService service = new AuthenticationService(ac);
 
@@ -92,9 +92,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
             }
 
             Login login = logins[e.Position];
-            bool flag = await isLogin(login);
-
-            if (flag && flag)
+            if (await isLogin(login))
             {
                 System.Console.WriteLine("Log.... Request sent to tabbed view controller");
                 Intent i = new Intent(this, typeof(ObnoRo.Android.Screens.TabbedMenuScreen.TabbedMenuViewController));
@@ -107,7 +105,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
         /// <summary>
         /// Opens the editor for a new login; OnActivityResult refreshes the list when it returns.
         /// </summary>
-        void login_Click(object sender, EventArgs e)
+        void newLogin_Click(object sender, EventArgs e)
         {
 
             Intent i = new Intent(this, typeof(LoginListItemEditDialogViewController));
@@ -139,8 +137,8 @@ namespace ObnoRo.Android.Screens.LoginScreen
 
             logins = new List<Login>();
 
-            LoginListViewItemAdapter adapter1 = new LoginListViewItemAdapter(this, logins, isInternetConnected);
-            listView.Adapter = adapter1;
+            LoginListViewItemAdapter emptyAdapter = new LoginListViewItemAdapter(this, logins, isInternetConnected);
+            listView.Adapter = emptyAdapter;
 
         }
 
@@ -200,7 +198,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
             int menuItemIndex = item.ItemId;
             string[] menuItemList = Resources.GetStringArray(Resource.Array.login_menu);
             string menuItemName = menuItemList[menuItemIndex];
-            string selected_login = logins[info.Position].Name;
+            string selectedLoginName = logins[info.Position].Name;
 
 
             // Choices are matched by their displayed text, so the strings in login_menu must stay
@@ -210,7 +208,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
 
                 Intent i = new Intent(this, typeof(LoginListItemEditDialogViewController));
                 i.PutExtra("btn", "Edit");
-                i.PutExtra("loginTitle", selected_login);
+                i.PutExtra("loginTitle", selectedLoginName);
                 StartActivityForResult(i, 0);
             }
 
@@ -219,7 +217,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
             {
 
                 AlertDialog.Builder builder = new AlertDialog.Builder(this);
-                builder.SetTitle(selected_login);
+                builder.SetTitle(selectedLoginName);
                 builder.SetMessage("Are you sure to delete this login?");
 
                 builder.SetPositiveButton("Yes", (senderAlert, args) => {
@@ -327,9 +325,9 @@ namespace ObnoRo.Android.Screens.LoginScreen
 
                         dbhelper.createdb();
 
-                        string success_msg = "";
+                        string errorMessage = "";
                         // Stores the last access time so the saved login reflects the latest use.
-                        dbhelper.updateData(login, ref success_msg);
+                        dbhelper.updateData(login, ref errorMessage);
 
 
                         progressDialog.Dismiss();

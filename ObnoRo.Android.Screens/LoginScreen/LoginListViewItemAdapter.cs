@@ -68,7 +68,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
 
             txtDescription.Text = login.LastAccessTime.ToSmartDateString();
 
-            ImageView txtImage = row.FindViewById<ImageView>(Resource.Id.textview_lsrow_txtImage);
+            ImageView imgLogo = row.FindViewById<ImageView>(Resource.Id.textview_lsrow_txtImage);
 
             if (isInternetConnected && login.ServerLogoUrl != null && login.ServerLogoUrl != "")
             {
@@ -76,7 +76,7 @@ namespace ObnoRo.Android.Screens.LoginScreen
             retry:
                 try
                 {
-                    setLoginImage(login.ServerLogoUrl, ref txtImage);
+                    setLoginImage(login.ServerLogoUrl, imgLogo);
                 }
                 catch (System.Net.WebException)
                 {
@@ -86,15 +86,15 @@ namespace ObnoRo.Android.Screens.LoginScreen
                         goto retry;
                     }
                     else
-                        txtImage.SetImageResource(Resource.Drawable.imgsettings);
+                        imgLogo.SetImageResource(Resource.Drawable.imgsettings);
                 }
             }
             else
-                txtImage.SetImageResource(Resource.Drawable.imgsettings);
+                imgLogo.SetImageResource(Resource.Drawable.imgsettings);
             return row;
         }
 
-        public void setLoginImage(String imageURL, ref ImageView imageview)
+        public void setLoginImage(String imageURL, ImageView imageview)
         {
             var bmpImage = Helper.Common.GetImageBitmapFromUrl(imageURL);
             imageview.SetImageBitmap(bmpImage);

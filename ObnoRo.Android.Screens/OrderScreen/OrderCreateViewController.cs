@@ -132,7 +132,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 txtAccountName.Text = "";
                 fab.Enabled = false;
             }
-            if (!LoginDialogViewController.isAdminorParent())
+            if (!LoginDialogViewController.isAdminOrParent())
             {
                FindViewById<TextView>(Resource.Id.deliveryDate).Text = DateTime.Now.AddDays(1).ToString("dd/MM/yyyy");
             }

@@ -11,7 +11,7 @@ namespace SQLite
         None = 0,
         ImplicitPK = 1,
         ImplicitIndex = 2,
-        AllImplicit = 3,
+        AllImplicit = ImplicitPK | ImplicitIndex,
         AutoIncPK = 4
     }
 

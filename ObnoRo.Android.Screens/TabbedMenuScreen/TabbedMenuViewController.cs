@@ -48,12 +48,12 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
 		private Stack<global::Android.Support.V4.App.Fragment> mStackFragments;
         private global::Android.Support.V4.App.Fragment mCurrentFragment;
 
-        DocumentListViewController mFragment1;
-        OrderListViewController mFragment2;
-        TemplateListViewController mFragment3;
-        HelpViewController mFragment4;
-        TermsAndConditionsViewController mFragment5;
-        DocumentFilterViewController mFragment6;
+        DocumentListViewController mDocumentListFragment;
+        OrderListViewController mOrderListFragment;
+        TemplateListViewController mTemplateListFragment;
+        HelpViewController mHelpFragment;
+        TermsAndConditionsViewController mTermsAndConditionsFragment;
+        DocumentFilterViewController mDocumentFilterFragment;
 
         private TabbedMenuListItemAdapter mLeftAdapter;
         private TextView txtServerName;
@@ -87,12 +87,12 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
             mFragmentContainer = FindViewById<FrameLayout>(Resource.Id.wtbar_frag_container);
             
             //Fragments
-            mFragment1 = new DocumentListViewController();
-            mFragment2 = new OrderListViewController();
-            mFragment3 = new TemplateListViewController();
-            mFragment4 = new HelpViewController();
-            mFragment5 = new TermsAndConditionsViewController();
-            mFragment6 = new DocumentFilterViewController();
+            mDocumentListFragment = new DocumentListViewController();
+            mOrderListFragment = new OrderListViewController();
+            mTemplateListFragment = new TemplateListViewController();
+            mHelpFragment = new HelpViewController();
+            mTermsAndConditionsFragment = new TermsAndConditionsViewController();
+            mDocumentFilterFragment = new DocumentFilterViewController();
 			mStackFragments = new Stack<global::Android.Support.V4.App.Fragment>();
             //ListDrawer selection flag settings.
             mLeftDrawer.Tag = 0;
@@ -107,7 +107,7 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
             mLeftDataSet.Add("Terms and Conditions");
             mLeftAdapter = new TabbedMenuListItemAdapter(this, mLeftDataSet);
             mLeftDrawer.Adapter = mLeftAdapter;
-            mLeftDrawer.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(ListView_ItemClick);
+            mLeftDrawer.ItemClick += ListView_ItemClick;
             
             mDrawerToggle = new MyActionBarDrawerToggle(this, mDrawerLayout, Resource.String.drawer_open, Resource.String.drawer_close);
             mDrawerLayout.SetDrawerListener(mDrawerToggle);
@@ -143,9 +143,9 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
 
             mDrawerLayout.CloseDrawer(mDrawerLinear);
             Console.WriteLine("Log.... set order list as visible activity.");
-            ReplaceFragment(mFragment2);
+            ReplaceFragment(mOrderListFragment);
             SupportActionBar.SetTitle(Resource.String.orders_str);
-            txtSignout.Click += new EventHandler(txtSignOutEvent);
+            txtSignout.Click += txtSignOutEvent;
         }
 
         public void setSupplierLogoImage(String imageURL)
@@ -168,8 +168,8 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
             if (item.ItemId.Equals(Resource.Id.action_search))
             {
                 menuSearchItem.SetVisible(false);
-                mFragment6.filter = mFragment1.getDocumentFilter();
-                ReplaceFragment(mFragment6);
+                mDocumentFilterFragment.filter = mDocumentListFragment.getDocumentFilter();
+                ReplaceFragment(mDocumentFilterFragment);
                 SupportActionBar.SetTitle(Resource.String.document_filter_str);
             }
 
@@ -189,7 +189,7 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
 
         private void ListView_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            String label = mLeftDataSet.ToArray()[e.Position];
+            String label = mLeftDataSet[e.Position];
             menuSearchItem.SetVisible(false);
             switch (label)
             {
@@ -197,28 +197,28 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
                     mDrawerLayout.CloseDrawer(mDrawerLinear);
                     DocumentListViewController.selectedAccountID = LoginDialogViewController.appCont.UserAccountId;
                     DocumentListViewController.selectedAccountName = LoginDialogViewController.appCont.UserAccountName;
-                    ReplaceFragment(mFragment1);
+                    ReplaceFragment(mDocumentListFragment);
                     SupportActionBar.SetTitle(Resource.String.documents_str);
                     menuSearchItem.SetVisible(true);
                     break;
                 case "Orders":
                     mDrawerLayout.CloseDrawer(mDrawerLinear);
-                    ReplaceFragment(mFragment2);
+                    ReplaceFragment(mOrderListFragment);
                     SupportActionBar.SetTitle(Resource.String.orders_str);
                     break;
                 case "Template":
                     mDrawerLayout.CloseDrawer(mDrawerLinear);
-                    ReplaceFragment(mFragment3);
+                    ReplaceFragment(mTemplateListFragment);
                     SupportActionBar.SetTitle(Resource.String.template_str);
                     break;
                 case "Help":
                     mDrawerLayout.CloseDrawer(mDrawerLinear);
-                    ReplaceFragment(mFragment4);
+                    ReplaceFragment(mHelpFragment);
                     SupportActionBar.SetTitle(Resource.String.help_str);
                     break;
                 case "Terms and Conditions":
                     mDrawerLayout.CloseDrawer(mDrawerLinear);
-                    ReplaceFragment(mFragment5);
+                    ReplaceFragment(mTermsAndConditionsFragment);
                     SupportActionBar.SetTitle(Resource.String.terms_and_conidtions_str);
                     break;
                 default:
@@ -247,7 +247,6 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
 		
 		protected override async void OnActivityResult (int requestCode, Result resultCode, Intent data)
 		{
-            bool success = true;
 			base.OnActivityResult (requestCode, resultCode, data);
             if (resultCode == Result.Ok)
             {
@@ -263,11 +262,10 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
 		
 		public void SearchDocuments(DocumentFilter docFilter)
 		{
-            Bundle bundleDocFilter = new Bundle();
             DocumentListViewController.selectedAccountID = DocumentFilterViewController.selectedAccountID;
             DocumentListViewController.selectedAccountName = DocumentFilterViewController.selectedAccountName;
-            mFragment1.setDocumentFilter(docFilter);
-            ReplaceFragment(mFragment1);
+            mDocumentListFragment.setDocumentFilter(docFilter);
+            ReplaceFragment(mDocumentListFragment);
             SupportActionBar.SetTitle(Resource.String.documents_str);
             menuSearchItem.SetVisible(true);
         }
@@ -286,7 +284,7 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
         {
             if (SupportActionBar.Title.Equals(this.GetString(Resource.String.document_filter_str)))
             {
-                ReplaceFragment(mFragment1);
+                ReplaceFragment(mDocumentListFragment);
                 menuSearchItem.SetVisible(true);
                 SupportActionBar.SetTitle(Resource.String.documents_str);
             }
@@ -294,13 +292,13 @@ namespace ObnoRo.Android.Screens.TabbedMenuScreen
             {
                 if (SupportActionBar.Title.Equals(this.GetString(Resource.String.orders_str)))
                 {
-                    ReplaceFragment(mFragment2);
+                    ReplaceFragment(mOrderListFragment);
                     SupportActionBar.SetTitle(Resource.String.orders_str);
                     menuSearchItem.SetVisible(false);
                 }
                 else
                 {
-                    ReplaceFragment(mFragment2);
+                    ReplaceFragment(mOrderListFragment);
                     SupportActionBar.SetTitle(Resource.String.orders_str);
                     menuSearchItem.SetVisible(false);
                 }

@@ -34,7 +34,7 @@ namespace ObnoRo.Android.Screens.TemplateScreen
         {
             View view = inflater.Inflate(Resource.Layout.fragment_template_list, container, false);
             txtAccountName = view.FindViewById<TextView>(Resource.Id.templateAccountName);
-            txtAccountName.Enabled = LoginDialogViewController.isAdminorParent();
+            txtAccountName.Enabled = LoginDialogViewController.isAdminOrParent();
             txtAccountName.Click += (sender, e) =>
             {
                 Intent intent = new Intent(Activity, typeof(AccountSearchListViewController));
@@ -58,13 +58,13 @@ namespace ObnoRo.Android.Screens.TemplateScreen
 
         string accountID()
         {
-            return LoginDialogViewController.isAdminorParent() ? selectedAccountID : LoginDialogViewController.appCont.UserAccountId;
+            return LoginDialogViewController.isAdminOrParent() ? selectedAccountID : LoginDialogViewController.appCont.UserAccountId;
         }
 
         public override async void OnResume()
         {
             base.OnResume();
-            txtAccountName.Text = LoginDialogViewController.isAdminorParent() ? selectedAccountName : LoginDialogViewController.appCont.UserAccountName;
+            txtAccountName.Text = LoginDialogViewController.isAdminOrParent() ? selectedAccountName : LoginDialogViewController.appCont.UserAccountName;
             // Nothing can be shown or added before an admin or parent user picks the account.
             fab.Enabled = accountID() != null;
             if (accountID() != null)
