@@ -17,15 +17,15 @@ namespace ObnoRo.Android.Screens.OrderScreen
 {
     /// <summary>
     /// Adapter for the order-entry list: each row binds one TemplateRow, and typed quantities are
-    /// kept per position in templocal so they survive row recycling.
+    /// kept per position in quantityTexts so they survive row recycling.
     /// </summary>
     public class OrderAddItemListViewItemAdapter : BaseAdapter<TemplateRow>, global::Android.Views.View.IOnTouchListener
     {
         string title;
-        public bool foucsVeryFirstElement = false;
+        public bool focusVeryFirstElement = false;
         public List<TemplateRow> mItems;
         private Context mContext;
-        private string[] templocal;
+        private string[] quantityTexts;
         private string touchItemName = "";
         private List<DocumentItem> NewOrderItems;
         private global::Android.Support.V7.Widget.Toolbar mToolbar;
@@ -46,20 +46,20 @@ namespace ObnoRo.Android.Screens.OrderScreen
         /// The ref parameters are only read and stored here; the adapter later writes totals, title
         /// and save state straight into these views.
         /// </summary>
-        public OrderAddItemListViewItemAdapter(Context context, List<TemplateRow> items, string[] temp, List<DocumentItem> orderItems, ref TextView txtTotalItemCount, ref TextView txtTotalPrice, ref global::Android.Support.V7.Widget.Toolbar mToolbar, ref IMenuItem menuSaveButton, ref EditText txtDeliveryDate)
+        public OrderAddItemListViewItemAdapter(Context context, List<TemplateRow> items, string[] initialQuantityTexts, List<DocumentItem> orderItems, ref TextView txtTotalItemCount, ref TextView txtTotalPrice, ref global::Android.Support.V7.Widget.Toolbar mToolbar, ref IMenuItem menuSaveButton, ref EditText txtDeliveryDate)
         {
             mItems = items;
             mContext = context;
-            if (temp != null && temp.Count() > 0)
+            if (initialQuantityTexts != null && initialQuantityTexts.Count() > 0)
             {
-                templocal = temp;
+                quantityTexts = initialQuantityTexts;
             }
             else
             {
                 // With no saved quantities every row starts with a null entry, so the first row
                 // bound shows an empty box. Save stays disabled until a quantity and a delivery
                 // date exist.
-                templocal = new string[mItems.Count];
+                quantityTexts = new string[mItems.Count];
                 menuSaveButton.SetEnabled(false);
             }
             NewOrderItems = orderItems;
@@ -151,16 +151,16 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 {
                     // The match is taken lazily, so mItems is only scanned when the quantity is
                     // positive.
-                    var aa = mItems.Where(docRow => docRow.ItemId == orderItem.ItemId);
+                    var matchingRows = mItems.Where(docRow => docRow.ItemId == orderItem.ItemId);
 
                     if (orderItem.Quantity > 0)
                     {
                         // Only the first row with a matching ItemId prices the line.
-                        totalPrice += aa.ToArray()[0].Price * Convert.ToDecimal(orderItem.Quantity);
+                        totalPrice += matchingRows.ToArray()[0].Price * Convert.ToDecimal(orderItem.Quantity);
                         totalCount++;
                     }
                 }
-                txtTotalItemCount.Text = (totalCount).ToString();
+                txtTotalItemCount.Text = totalCount.ToString();
                 txtTotalPrice.Text = "$" + String.Format("{0:0.00}", Math.Round(totalPrice, 2));
             }
         }
@@ -210,10 +210,10 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
                 // Only recycled views reach this branch, so the first focus request here happens
                 // on the first recycled row, not on the first inflated one.
-                if (!foucsVeryFirstElement)
+                if (!focusVeryFirstElement)
                 {
                     holder.edtxtQty.RequestFocus();
-                    foucsVeryFirstElement = true;
+                    focusVeryFirstElement = true;
                 }
 
                 // A box is recorded once per position, so revisiting a position doesn't use
@@ -253,7 +253,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
             }
             holder.txtItemName.Text = adjustedItemName;
 
-            holder.edtxtQty.Text = templocal[position];
+            holder.edtxtQty.Text = quantityTexts[position];
             // The cursor goes to the end of the restored text so further typing appends.
             holder.edtxtQty.SetSelection(holder.edtxtQty.Text.Length, holder.edtxtQty.Text.Length);
 
@@ -263,20 +263,20 @@ namespace ObnoRo.Android.Screens.OrderScreen
             {
                 // A null entry passes this test and, like text that isn't a number (such as a
                 // lone "."), counts as 0, so such a row shows "$0.00".
-                if (templocal[holder.pos] != "")
+                if (quantityTexts[holder.pos] != "")
                 {
-                    Decimal price3 = Convert.ToDecimal(mItems[holder.pos].Price);
-                    Decimal qty3;
-                    Decimal.TryParse(templocal[holder.pos], out qty3);
-                    string temporary3 = "$" + String.Format("{0:0.00}", Math.Round((price3 * qty3), 2));
+                    Decimal unitPrice = mItems[holder.pos].Price;
+                    Decimal enteredQuantity;
+                    Decimal.TryParse(quantityTexts[holder.pos], out enteredQuantity);
+                    string lineTotalText = "$" + String.Format("{0:0.00}", Math.Round((unitPrice * enteredQuantity), 2));
                     // Totals of nine characters or more are cut to "$" plus five characters and
                     // "...". For example, "$12345.67" becomes "$12345...".
-                    if (temporary3.Length >= 9)
+                    if (lineTotalText.Length >= 9)
                     {
-                        temporary3 = temporary3.Substring(0, 6) + "...";
+                        lineTotalText = lineTotalText.Substring(0, 6) + "...";
                     }
 
-                    holder.txtItemTotalPrice.Text = temporary3;
+                    holder.txtItemTotalPrice.Text = lineTotalText;
                 }
                 else
                 {
@@ -285,49 +285,47 @@ namespace ObnoRo.Android.Screens.OrderScreen
             }
 
             // The handler of the previous bind is removed first, so a recycled box runs one.
-            ((EditText)holder.edtxtQty).AfterTextChanged -= holder.qtyChanged;
+            holder.edtxtQty.AfterTextChanged -= holder.qtyChanged;
             holder.qtyChanged = (object sender, global::Android.Text.AfterTextChangedEventArgs args) =>
             {
                 double parsedValue;
-                // Skips the change that comes from restoring templocal into the box on rebind, so
+                // Skips the change that comes from restoring quantityTexts into the box on rebind, so
                 // only user typing updates the order.
-                if ((holder.edtxtQty).Text != templocal[holder.pos])
+                if (holder.edtxtQty.Text != quantityTexts[holder.pos])
                 {
-                    var editedtext = (EditText)sender;
-                    templocal[holder.pos] = args.Editable.ToString();
+                    quantityTexts[holder.pos] = args.Editable.ToString();
 
                     // A nonzero number replaces the order line for this item. Its old comment is
                     // kept, and the item is added again at the end of the list.
-                    if (((holder.edtxtQty)).Text != null && ((holder.edtxtQty)).Text != "" && (double.TryParse(((holder.edtxtQty)).Text, out parsedValue) && double.Parse(((holder.edtxtQty)).Text) != 0))
+                    if (holder.edtxtQty.Text != null && holder.edtxtQty.Text != "" && (double.TryParse(holder.edtxtQty.Text, out parsedValue) && double.Parse(holder.edtxtQty.Text) != 0))
                     {
-                        Decimal price1 = Convert.ToDecimal(mItems[holder.pos].Price);
-                        Decimal qty1 = Convert.ToDecimal(((holder.edtxtQty)).Text);
-                        string temporary = "$" + String.Format("{0:0.00}", Math.Round((price1 * qty1), 2));
-                        if (temporary.Length >= 9)
+                        Decimal unitPrice = mItems[holder.pos].Price;
+                        Decimal enteredQuantity = Convert.ToDecimal(holder.edtxtQty.Text);
+                        string lineTotalText = "$" + String.Format("{0:0.00}", Math.Round((unitPrice * enteredQuantity), 2));
+                        if (lineTotalText.Length >= 9)
                         {
-                            temporary = temporary.Substring(0, 6) + "...";
+                            lineTotalText = lineTotalText.Substring(0, 6) + "...";
                         }
 
-                        holder.txtItemTotalPrice.Text = temporary;
+                        holder.txtItemTotalPrice.Text = lineTotalText;
 
                         // The quantity is stored as a float, so decimal places beyond float
                         // precision can change between the shown line total and the stored
                         // quantity.
-                        float qty2 = float.Parse(((holder.edtxtQty)).Text);
+                        float storedQuantity = float.Parse(holder.edtxtQty.Text);
                         DocumentItem orderItem = new DocumentItem();
                         orderItem.ItemId = mItems[holder.pos].ItemId;
-                        orderItem.Quantity = qty2;
+                        orderItem.Quantity = storedQuantity;
                         if (NewOrderItems != null && NewOrderItems.Count > 0)
                         {
-                            IEnumerable<DocumentItem> oi = null;
-                            oi = NewOrderItems.Where((DocumentItem documentItem) =>
+                            IEnumerable<DocumentItem> matchingItems = NewOrderItems.Where((DocumentItem documentItem) =>
                             {
                                 return documentItem.ItemId == mItems[holder.pos].ItemId;
                             });
 
-                            if (oi != null && oi.Count() > 0)
+                            if (matchingItems != null && matchingItems.Count() > 0)
                             {
-                                var oldOrderItem = oi.ElementAt(0);
+                                var oldOrderItem = matchingItems.ElementAt(0);
                                 NewOrderItems.Remove(oldOrderItem);
                                 if (oldOrderItem.Comment != null)
                                 {
@@ -352,20 +350,18 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         // Clearing the box or typing zero keeps the order line but sets its
                         // quantity to 0. The line stays in NewOrderItems and simply drops out of
                         // the totals.
-                        if (((holder.edtxtQty)).Text == "" || (double.TryParse(((holder.edtxtQty)).Text, out parsedValue) && double.Parse(((holder.edtxtQty)).Text) == 0))
+                        if (holder.edtxtQty.Text == "" || (double.TryParse(holder.edtxtQty.Text, out parsedValue) && double.Parse(holder.edtxtQty.Text) == 0))
                         {
                             if (NewOrderItems != null && NewOrderItems.Count > 0)
                             {
-                                IEnumerable<DocumentItem> oi = null;
-
-                                oi = NewOrderItems.Where((DocumentItem documentItem) =>
+                                IEnumerable<DocumentItem> matchingItems = NewOrderItems.Where((DocumentItem documentItem) =>
                                 {
                                     return documentItem.ItemId == mItems[holder.pos].ItemId;
                                 });
 
-                                if (oi != null && oi.Count() > 0)
+                                if (matchingItems != null && matchingItems.Count() > 0)
                                 {
-                                    var oldOrderItem = oi.ElementAt(0);
+                                    var oldOrderItem = matchingItems.ElementAt(0);
                                     oldOrderItem.Quantity = 0f;
                                 }
                             }
@@ -415,7 +411,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 }
 
             };
-            ((EditText)holder.edtxtQty).AfterTextChanged += holder.qtyChanged;
+            holder.edtxtQty.AfterTextChanged += holder.qtyChanged;
 
             return view;
         }

@@ -38,7 +38,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
         public string selectedAccountID;
         public string selectedAccountName;
         private bool tobeUpdated = true;
-        private string[] arrTemp;
+        private string[] quantityTexts;
         private Clans.Fab.FloatingActionButton fab;
         private global::Android.Support.V7.Widget.Toolbar mToolbar;
         private EditText txtAccountName;
@@ -92,8 +92,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 }
                 else if (e.ScrollState == ScrollState.Idle)
                 {
-                    AbsListView view = (AbsListView)e.View;
-                    int lastVisiblePosition = view.LastVisiblePosition;
+                    AbsListView view = e.View;
                     int firstVisiblePosition = view.FirstVisiblePosition;
 
                     // This finds the adapter slot whose row index matches the first visible row,
@@ -103,7 +102,6 @@ namespace ObnoRo.Android.Screens.OrderScreen
                     int positionId;
                     for (positionId = 0; positionId < templateRows.Count; positionId++)
                     {
-                        int positionHolder = OrderAddItemListViewItemAdapter.editTextHolderPosition[positionId];
                         if (OrderAddItemListViewItemAdapter.editTextHolderPosition[positionId].Equals(firstVisiblePosition))
                         {
                             OrderAddItemListViewItemAdapter.editTextHolder[positionId].RequestFocus();
@@ -170,15 +168,15 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
         private void ListView_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            var docDetailItem = new Intent(this, typeof(OrderDetailItemEditViewController));
+            var detailEditIntent = new Intent(this, typeof(OrderDetailItemEditViewController));
             DocumentRow docRow = new DocumentRow();
 
-            var docItem = orderItems.Where(item => item.ItemId == templateRows.ElementAt(e.Position).ItemId);
+            var matchingItems = orderItems.Where(item => item.ItemId == templateRows.ElementAt(e.Position).ItemId);
 
             DocumentItem matchedDocumentItem = null;
-            if (docItem != null && docItem.Count() > 0)
+            if (matchingItems != null && matchingItems.Count() > 0)
             {
-                foreach (DocumentItem item in docItem)
+                foreach (DocumentItem item in matchingItems)
                 {
                     matchedDocumentItem = item;
                     break;
@@ -193,12 +191,12 @@ namespace ObnoRo.Android.Screens.OrderScreen
             docRow.ItemId = templateRows.ElementAt(e.Position).ItemId;
             docRow.Price = templateRows.ElementAt(e.Position).Price;
             docRow.ItemName = templateRows.ElementAt(e.Position).ItemName;
-            var documentDetaiItem = new DocumentRowItem(docRow);
+            var documentRowItem = new DocumentRowItem(docRow);
 
-            docDetailItem.PutExtra("DocumentRowItem", (global::Android.OS.IParcelable)documentDetaiItem);
-            docDetailItem.PutExtra("Position", e.Position);
+            detailEditIntent.PutExtra("DocumentRowItem", documentRowItem);
+            detailEditIntent.PutExtra("Position", e.Position);
 
-            StartActivityForResult(docDetailItem, 0);
+            StartActivityForResult(detailEditIntent, 0);
         }
 
         protected override async void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
@@ -209,8 +207,8 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 // An Update extra of false means the child screen changed nothing. Then
                 // tobeUpdated is cleared so OnResume does not reload the template and throw away
                 // the quantities already entered.
-                bool result = data.GetBooleanExtra("Update", true);
-                if (result == false)
+                bool isUpdated = data.GetBooleanExtra("Update", true);
+                if (isUpdated == false)
                 {
                     tobeUpdated = false;
                 }
@@ -221,13 +219,12 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         // tobeUpdated is cleared so the OnResume that follows this result keeps
                         // the in-memory edits instead of fetching the template again.
                         tobeUpdated = false;
-                        int position = 0;
-                        // Position is the list row index from ListView_ItemClick. arrTemp is
+                        // Position is the list row index from ListView_ItemClick. quantityTexts is
                         // indexed by that row, so it has to stay aligned with templateRows.
-                        position = data.GetIntExtra("Position", 0);
-                        var documentDetaiItem = ((DocumentRowItem)data.GetParcelableExtra("DocumentRowItem"));
+                        int position = data.GetIntExtra("Position", 0);
+                        var documentRowItem = (DocumentRowItem)data.GetParcelableExtra("DocumentRowItem");
 
-                        var matchedItems = orderItems.Where(item => item.ItemId == documentDetaiItem.ItemId);
+                        var matchedItems = orderItems.Where(item => item.ItemId == documentRowItem.ItemId);
                         if (matchedItems != null && matchedItems.Count() > 0)
                         {
                             // Save is turned on only when a delivery date is already filled in.
@@ -237,17 +234,17 @@ namespace ObnoRo.Android.Screens.OrderScreen
                             {
                                 menuSaveButton.SetEnabled(true);
                             }
-                            matchedItems.ElementAt(0).Quantity = documentDetaiItem.Quantity;
-                            matchedItems.ElementAt(0).Comment = documentDetaiItem.Comment;
-                            if (documentDetaiItem.Quantity > 0)
+                            matchedItems.ElementAt(0).Quantity = documentRowItem.Quantity;
+                            matchedItems.ElementAt(0).Comment = documentRowItem.Comment;
+                            if (documentRowItem.Quantity > 0)
                             {
-                                // arrTemp holds the quantity text shown in each row. A quantity of
+                                // quantityTexts holds the quantity text shown in each row. A quantity of
                                 // zero or less shows as an empty box, not "0".
-                                arrTemp[position] = documentDetaiItem.Quantity.ToString();
+                                quantityTexts[position] = documentRowItem.Quantity.ToString();
                             }
                             else
                             {
-                                arrTemp[position] = "";
+                                quantityTexts[position] = "";
                             }
                         }
                         else
@@ -257,35 +254,35 @@ namespace ObnoRo.Android.Screens.OrderScreen
                                 menuSaveButton.SetEnabled(true);
                             }
                             var docItem = new DocumentItem();
-                            docItem.Quantity = documentDetaiItem.Quantity;
-                            docItem.Comment = documentDetaiItem.Comment;
-                            if (documentDetaiItem.Quantity > 0)
+                            docItem.Quantity = documentRowItem.Quantity;
+                            docItem.Comment = documentRowItem.Comment;
+                            if (documentRowItem.Quantity > 0)
                             {
-                                arrTemp[position] = documentDetaiItem.Quantity.ToString();
+                                quantityTexts[position] = documentRowItem.Quantity.ToString();
                             }
                             else
                             {
-                                arrTemp[position] = "";
+                                quantityTexts[position] = "";
                             }
-                            docItem.ItemId = documentDetaiItem.ItemId;
+                            docItem.ItemId = documentRowItem.ItemId;
                             orderItems.Add(docItem);
                         }
 
                         // A new adapter is built over the same lists so the edited row text and
                         // the totals are shown again.
-                        adapter = new OrderAddItemListViewItemAdapter(this, templateRows, arrTemp, orderItems, ref txtTotalItemCount, ref txtTotalPrice, ref mToolbar, ref menuSaveButton, ref txtDeliveryDate);
+                        adapter = new OrderAddItemListViewItemAdapter(this, templateRows, quantityTexts, orderItems, ref txtTotalItemCount, ref txtTotalPrice, ref mToolbar, ref menuSaveButton, ref txtDeliveryDate);
                         listView.Adapter = adapter;
                     }
                     else if (data.GetStringExtra("itemID") != null && data.GetStringExtra("itemName") != null && data.GetStringExtra("itemPrice") != null && data.GetStringExtra("itemUOM") != null)
                     {
                         var itemInTemplate = data.GetBooleanExtra("itemInTemplate", false);
-                        var itemAvailable = templateRows.Where(docRow => docRow.ItemId == data.GetStringExtra("itemID"));
+                        var matchingRows = templateRows.Where(docRow => docRow.ItemId == data.GetStringExtra("itemID"));
                         // An item is added only when the caller did not flag it as already in the
                         // template and no row with that ItemId exists. Every other case falls
                         // through to the duplicate toast.
                         if (!itemInTemplate)
                         {
-                            if (itemAvailable == null || itemAvailable.Count() == 0)
+                            if (matchingRows == null || matchingRows.Count() == 0)
                             {
                                 tobeUpdated = false;
                                 var template = new TemplateRow();
@@ -300,30 +297,29 @@ namespace ObnoRo.Android.Screens.OrderScreen
                                 {
                                     template.Price = 0.00m;
                                 }
-                                // The new item goes to the top of the list. arrTemp below is
+                                // The new item goes to the top of the list. quantityTexts below is
                                 // shifted one slot to match, so row quantities keep their rows.
                                 templateRows.Insert(0, template);
 
                                 if (templateRows.Count() == 1)
                                 {
-                                    arrTemp = new string[1];
-                                    arrTemp[0] = "";
+                                    quantityTexts = new string[1];
+                                    quantityTexts[0] = "";
                                 }
                                 else
                                 {
                                     // The array is rebuilt one larger. Slot 0 is empty for the new
                                     // row and each old entry i moves to i + 1. For example,
                                     // ["2","", "5"] becomes ["", "2", "", "5"].
-                                    string[] temp = new string[templateRows.Count()];
-                                    temp[0] = "";
-                                    for (int loop = 0; loop < arrTemp.Length; loop++)
+                                    string[] shiftedQuantityTexts = new string[templateRows.Count()];
+                                    shiftedQuantityTexts[0] = "";
+                                    for (int i = 0; i < quantityTexts.Length; i++)
                                     {
-                                        temp[loop + 1] = arrTemp[loop];
+                                        shiftedQuantityTexts[i + 1] = quantityTexts[i];
                                     }
-                                    arrTemp = new string[templateRows.Count()];
-                                    arrTemp = temp;
+                                    quantityTexts = shiftedQuantityTexts;
                                 }
-                                var adapter = new OrderAddItemListViewItemAdapter(this, templateRows, arrTemp, orderItems, ref txtTotalItemCount, ref txtTotalPrice, ref mToolbar, ref menuSaveButton, ref txtDeliveryDate);
+                                var adapter = new OrderAddItemListViewItemAdapter(this, templateRows, quantityTexts, orderItems, ref txtTotalItemCount, ref txtTotalPrice, ref mToolbar, ref menuSaveButton, ref txtDeliveryDate);
                                 listView.Adapter = adapter;
                                 // Return here so the duplicate toast below is not shown for an
                                 // item that was just added.
@@ -423,12 +419,12 @@ namespace ObnoRo.Android.Screens.OrderScreen
             menuSaveButton = menu.GetItem(0);
             menuSaveButton.SetEnabled(false);
 
-            var sBuilder = new SpannableString(menuSaveButton.ToString());
-            int length = sBuilder.Length();
+            var spannableTitle = new SpannableString(menuSaveButton.ToString());
+            int length = spannableTitle.Length();
             // Enlarges the whole title by 1.5×. ExclusiveExclusive stops the span from spreading
             // to text inserted at either end.
-            sBuilder.SetSpan(new RelativeSizeSpan(1.5f), 0, length, SpanTypes.ExclusiveExclusive);
-            menuSaveButton.SetTitle(sBuilder);
+            spannableTitle.SetSpan(new RelativeSizeSpan(1.5f), 0, length, SpanTypes.ExclusiveExclusive);
+            menuSaveButton.SetTitle(spannableTitle);
             
             return base.OnCreateOptionsMenu(menu);
         }
@@ -466,11 +462,11 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
         private void Fab_Click(object sender, EventArgs e)
         {
-            var accountSearchView = new Intent(this, typeof(ItemSearchListViewController));
-            accountSearchView.PutExtra("selectedAccountID", selectedAccountID);
-            accountSearchView.PutExtra("selectedAccountName", selectedAccountName);
-            accountSearchView.PutExtra("Parent", Helper.Common.parentOrderCreateViewController);
-            StartActivityForResult(accountSearchView, 0);
+            var itemSearchIntent = new Intent(this, typeof(ItemSearchListViewController));
+            itemSearchIntent.PutExtra("selectedAccountID", selectedAccountID);
+            itemSearchIntent.PutExtra("selectedAccountName", selectedAccountName);
+            itemSearchIntent.PutExtra("Parent", Helper.Common.parentOrderCreateViewController);
+            StartActivityForResult(itemSearchIntent, 0);
         }
 
         private void ShowFab()
@@ -504,7 +500,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
         async Task<bool> getTemplates()
         {
-            ProgressDialog pdg = ProgressDialog.Show(this, "Please wait...", "Loading Order template...", true);
+            ProgressDialog progressDialog = ProgressDialog.Show(this, "Please wait...", "Loading Order template...", true);
 
             TemplateGetResponse result;
             try
@@ -513,7 +509,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
             }
             catch (Exception)
             {
-                pdg.Dismiss();
+                progressDialog.Dismiss();
                 showError("Internet Network is not available. Please try again.");
                 return false;
             }
@@ -532,16 +528,16 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 // account stay on the list.
                 if (templateRows != null)
                 {
-                    arrTemp = new string[templateRows.Count];
-                    adapter = new OrderAddItemListViewItemAdapter(this, templateRows, arrTemp, orderItems, ref txtTotalItemCount, ref txtTotalPrice, ref mToolbar, ref menuSaveButton, ref txtDeliveryDate);
+                    quantityTexts = new string[templateRows.Count];
+                    adapter = new OrderAddItemListViewItemAdapter(this, templateRows, quantityTexts, orderItems, ref txtTotalItemCount, ref txtTotalPrice, ref mToolbar, ref menuSaveButton, ref txtDeliveryDate);
                     listView.Adapter = adapter;
                 }
-                pdg.Dismiss();
+                progressDialog.Dismiss();
                 return true;
             }
             else
             {
-                pdg.Dismiss();
+                progressDialog.Dismiss();
                 return false;
             }
 
@@ -555,13 +551,13 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 // The text must be exactly "dd/MM/yyyy", the format written by OnDateSet and
                 // OnCreate. An empty date makes ParseExact throw, and the outer catch turns that
                 // into a silent false.
-                var txtDelDateTime = DateTime.ParseExact(selectedDate, "dd/MM/yyyy", null);
+                var deliveryDate = DateTime.ParseExact(selectedDate, "dd/MM/yyyy", null);
 
                 // Only admins may place orders with a past date. Everyone else is held to today or
                 // later.
                 if (!LoginDialogViewController.appCont.IsAdmin)
                 {
-                    if(txtDelDateTime.Date < DateTime.Now.Date)
+                    if(deliveryDate.Date < DateTime.Now.Date)
                     {
                         showError("Delivery date cannot be in the past.");
                         return false;
@@ -589,7 +585,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                     }
                 }
 
-                ProgressDialog pdg = null;
+                ProgressDialog progressDialog = null;
                 try
                 {
                     if (!Helper.Common.CheckInternetConnection())
@@ -606,25 +602,25 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         return false;
                     }
 
-                    pdg = ProgressDialog.Show(this, "Please wait...", "Posting order...", true);
+                    progressDialog = ProgressDialog.Show(this, "Please wait...", "Posting order...", true);
 
                     var documentService = new DocumentService(LoginDialogViewController.appCont);
 
                     var server = LoginDialogViewController.appCont.Server;
 
-                    List<DocumentItem> tempDocRows = new List<DocumentItem>();
+                    List<DocumentItem> zeroQuantityItems = new List<DocumentItem>();
                     // Zero-quantity rows are collected first and removed in a second pass.
                     // Removing them from orderItems while looping over it would throw.
                     foreach (DocumentItem docItem in orderItems)
                     {
                         if (docItem.Quantity == 0)
                         {
-                            tempDocRows.Add(docItem);
+                            zeroQuantityItems.Add(docItem);
                         }
                     }
-                    if (tempDocRows != null && tempDocRows.Count > 0)
+                    if (zeroQuantityItems != null && zeroQuantityItems.Count > 0)
                     {
-                        foreach (var docItem in tempDocRows)
+                        foreach (var docItem in zeroQuantityItems)
                         {
                             var matchedItems = orderItems.Where(item => item.ItemId == docItem.ItemId);
                             // This removes the first item with that ItemId. After sending,
@@ -632,14 +628,14 @@ namespace ObnoRo.Android.Screens.OrderScreen
                             orderItems.Remove(matchedItems.ToArray()[0]);
                         }
                     }
-                    var result = await documentService.Create(server, selectedAccountID, "OR", txtDelDateTime, orderItems);
+                    var result = await documentService.Create(server, selectedAccountID, "OR", deliveryDate, orderItems);
 
                     if (result.Success)
                     {
                         var tabMenu = new Intent(this, typeof(TabbedMenuScreen.TabbedMenuViewController));
                         tabMenu.PutExtra("NotificationMessage", "Order created successfully");
                         StartActivity(tabMenu);
-                        pdg.Dismiss();
+                        progressDialog.Dismiss();
                         return true;
                     }
                     else
@@ -649,15 +645,15 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         {
                             showError(result.Error);
                         }
-                        pdg.Dismiss();
+                        progressDialog.Dismiss();
                         return false;
                     }
                 }
                 catch (Exception)
                 {
-                    if (pdg != null)
+                    if (progressDialog != null)
                     {
-                        pdg.Dismiss();
+                        progressDialog.Dismiss();
                     }
                     showError("Internet Network is not available. Please try again.");
                     return false;
@@ -671,7 +667,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
         private async Task<bool> checkDeliveryDate()
         {
-            ProgressDialog pdg = null;
+            ProgressDialog progressDialog = null;
             try
             {
                 if (!Helper.Common.CheckInternetConnection())
@@ -681,13 +677,13 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 }
 
                 var docSvc = new DocumentService(LoginDialogViewController.appCont);
-                pdg = ProgressDialog.Show(this, "Please wait...", "Checking delivery date...", true);
+                progressDialog = ProgressDialog.Show(this, "Please wait...", "Checking delivery date...", true);
 
                 var server = LoginDialogViewController.appCont.Server;
                 var selectedDate = txtDeliveryDate.Text;
-                var txtDelDateTime = DateTime.ParseExact(selectedDate, "dd/MM/yyyy", null);
+                var deliveryDate = DateTime.ParseExact(selectedDate, "dd/MM/yyyy", null);
 
-                CheckDeliveryDateResponse response = await docSvc.CheckDeliveryDate(server, selectedAccountID, txtDelDateTime);
+                CheckDeliveryDateResponse response = await docSvc.CheckDeliveryDate(server, selectedAccountID, deliveryDate);
                 // Status 0 with success means the date is accepted. Status 1 with success, or
                 // status 2 with failure, shows the server's Error text. Any other mix returns
                 // false without a message.
@@ -697,7 +693,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                     {
                         if (response.Status.Equals(0))
                         {
-                            pdg.Dismiss();
+                            progressDialog.Dismiss();
                             return true;
                         }
                     }
@@ -709,7 +705,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                             if (response.Status.Equals(1))
                             {
                                 showError(response.Error.ToString());
-                                pdg.Dismiss();
+                                progressDialog.Dismiss();
                                 return false;
                             }
                         }
@@ -722,25 +718,25 @@ namespace ObnoRo.Android.Screens.OrderScreen
                             if (response.Status.Equals(2))
                             {
                                 showError(response.Error.ToString());
-                                pdg.Dismiss();
+                                progressDialog.Dismiss();
                                 return false;
                             }
                         }
                     }
-                    pdg.Dismiss();
+                    progressDialog.Dismiss();
                     return false;
                 }
                 else
                 {
-                    pdg.Dismiss();
+                    progressDialog.Dismiss();
                     return false;
                 }
             }
             catch (System.Net.WebException)
             {
-                if (pdg != null)
+                if (progressDialog != null)
                 {
-                    pdg.Dismiss();
+                    progressDialog.Dismiss();
                 }
                 showError("Internet Network is not available. Please try again.");
                 return false;
@@ -763,13 +759,11 @@ namespace ObnoRo.Android.Screens.OrderScreen
             // 1 Jan 1970 gives Days = 10, plus 1 is 11, so 11 × 86,400,000 = 950,400,000 ms. It
             // counts whole days only, so the time of day and the local offset are dropped.
             DateTime today = DateTime.Now;
-            DateTime oldDate = new DateTime(1970, 1, 1);
-            var difference = today - oldDate;
-            var myDays = difference.Days + 1;
-            // The double cast is to long. The value is whole days in milliseconds, which fits
-            // easily.
-            long todaydateTime = (long)((TimeSpan)TimeSpan.FromDays(myDays)).TotalMilliseconds;
-            return todaydateTime;
+            DateTime unixEpoch = new DateTime(1970, 1, 1);
+            var difference = today - unixEpoch;
+            var days = difference.Days + 1;
+            // The cast is to long. The value is whole days in milliseconds, which fits easily.
+            return (long)TimeSpan.FromDays(days).TotalMilliseconds;
         }
 
         public override void OnBackPressed()
@@ -782,16 +776,16 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 builder.SetMessage("You have made changes to this order. Are you sure to discard it?");
                 builder.SetPositiveButton("Yes", (o, e) => 
                 {
-                    var currView = new Intent(this, typeof(TabbedMenuScreen.TabbedMenuViewController));
-                    StartActivity(currView);
+                    var tabMenuIntent = new Intent(this, typeof(TabbedMenuScreen.TabbedMenuViewController));
+                    StartActivity(tabMenuIntent);
                 });
                 builder.SetNegativeButton("No", (o, e) => { return; });
                 builder.Show();
             }
             else
             {
-                var currView = new Intent(this, typeof(TabbedMenuScreen.TabbedMenuViewController));
-                StartActivity(currView);
+                var tabMenuIntent = new Intent(this, typeof(TabbedMenuScreen.TabbedMenuViewController));
+                StartActivity(tabMenuIntent);
             }
         }
 
@@ -804,11 +798,10 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 {
                     // This assumes every order item has a matching template row. An ItemId missing
                     // from templateRows would make ToArray()[0] throw.
-                    var templateRow = templateRows.Where(docRow => docRow.ItemId == orderItem.ItemId);
-                    var temp = orderItem.Quantity;
+                    var matchingRows = templateRows.Where(docRow => docRow.ItemId == orderItem.ItemId);
                     // Each line adds price × quantity. For example, 3 × 2.50 plus 1 × 4.00 gives
                     // 11.50. Zero-quantity items add nothing.
-                    totalPrice = totalPrice + (templateRow.ToArray()[0].Price * Convert.ToDecimal(orderItem.Quantity));
+                    totalPrice = totalPrice + (matchingRows.ToArray()[0].Price * Convert.ToDecimal(orderItem.Quantity));
                 }
                 return Math.Round(totalPrice, 2);
             }

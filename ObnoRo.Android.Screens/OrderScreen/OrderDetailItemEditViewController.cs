@@ -110,10 +110,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
         {
             // If the parse fails, TryParse leaves quantity at 0, so "+" on empty or invalid text
             // yields 1.
-            if (float.TryParse(edtxtQuantity.Text, out quantity))
-            {
-                float.TryParse(edtxtQuantity.Text, out quantity);
-            }
+            float.TryParse(edtxtQuantity.Text, out quantity);
             quantity = quantity + 1;
             edtxtQuantity.Text = quantity.ToString();
             edtxtQuantity.SetSelection(edtxtQuantity.Text.Length, edtxtQuantity.Text.Length);
@@ -135,10 +132,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
         }
         private void Fab_MinusClick(object sender, EventArgs eventArgs)
         {
-            if (float.TryParse(edtxtQuantity.Text, out quantity))
-            {
-                float.TryParse(edtxtQuantity.Text, out quantity);
-            }
+            float.TryParse(edtxtQuantity.Text, out quantity);
                
             // Minus does nothing at zero, so the quantity never goes below 0. A fraction between 0
             // and 1 is set to 0, not made negative: for example, 0.5 becomes 0.

@@ -27,16 +27,16 @@ using ObnoRo.Android.Screens.Helper;
 namespace ObnoRo.Android.Screens.OrderScreen
 {
     /// <summary>
-    /// List adapter for order rows. templocal holds the quantity text for each row and is indexed
+    /// List adapter for order rows. quantityTexts holds the quantity text for each row and is indexed
     /// by position, so it must be at least as long as mItems. NewOrderItems holds only the changed
     /// or ordered lines and drives the item count and order total.
     /// </summary>
     public class OrderEditListViewItemAdapter : BaseAdapter<DocumentRow>, View.IOnTouchListener
     {
-        public bool foucsVeryFirstElement;
+        public bool focusVeryFirstElement;
         public List<DocumentRow> mItems;
         private Context mContext;
-        private string[] templocal;
+        private string[] quantityTexts;
         private List<DocumentItem> NewOrderItems;
         private TextView txtTotalItemCount;
         private TextView txtTotalPrice;
@@ -58,7 +58,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
         /// <param name="items">The items.</param>
         public OrderEditListViewItemAdapter(Context context,
                                             List<DocumentRow> items,
-                                            string[] temp,
+                                            string[] initialQuantityTexts,
                                             List<DocumentItem> orderItems,
                                             ref TextView txtTotalItemCount,
                                             ref TextView txtTotalPrice,
@@ -68,7 +68,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
         {
             mItems = items;
             mContext = context;
-            templocal = temp;
+            quantityTexts = initialQuantityTexts;
             NewOrderItems = orderItems;
             this.txtTotalItemCount = txtTotalItemCount;
             this.txtTotalPrice = txtTotalPrice;
@@ -160,10 +160,10 @@ namespace ObnoRo.Android.Screens.OrderScreen
                     decimal totalOrderValue = 0.0m;
                     foreach (var orderItem in NewOrderItems)
                     {
-                        var selectOrderItemChanged =
+                        var matchingRows =
                           mItems.Where(docRow => docRow.ItemId == orderItem.ItemId);
                         // Example: price 2.50 times quantity 4 adds 10.00 to the running total.
-                        totalOrderValue = totalOrderValue + selectOrderItemChanged.ToArray()[0].Price * Convert.ToDecimal(orderItem.Quantity);
+                        totalOrderValue = totalOrderValue + matchingRows.ToArray()[0].Price * Convert.ToDecimal(orderItem.Quantity);
                     }
                     txtTotalPrice.Text = "$" + String.Format("{0:0.00}", Math.Round(totalOrderValue, 2));
                 
@@ -181,7 +181,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
         }
         /// <summary>
         /// Rows are recycled: the holder is stored in view.Tag, and all displayed values are
-        /// rebound from templocal and mItems on every call.
+        /// rebound from quantityTexts and mItems on every call.
         /// </summary>
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
@@ -217,10 +217,10 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 
                 // Only the first recycled view ever requests focus through this flag, and the
                 // static isFocused below does the same for whichever view is bound first.
-                if (!foucsVeryFirstElement)
+                if (!focusVeryFirstElement)
                 {
                     holder.edtxtQty.RequestFocus();
-                    foucsVeryFirstElement = true;
+                    focusVeryFirstElement = true;
                 }
                 // The position list is checked and filled for inflated and recycled views alike,
                 // so each position is recorded once.
@@ -251,24 +251,24 @@ namespace ObnoRo.Android.Screens.OrderScreen
             }
             viewholder.txtItemName.Text = itemVal;
 
-            viewholder.edtxtQty.Text = templocal[position];
+            viewholder.edtxtQty.Text = quantityTexts[position];
             viewholder.edtxtQty.SetSelection(viewholder.edtxtQty.Text.Length, viewholder.edtxtQty.Text.Length);
             viewholder.txtItemPrice.Text = "$" + String.Format("{0:0.00}", Math.Round(docRow.Price, 2)) +"/ "+ docRow.Uom;
             if (NewOrderItems != null)
             {
-                if (templocal[viewholder.pos] != "")
+                if (quantityTexts[viewholder.pos] != "")
                 {
-                    var p = Convert.ToDecimal(mItems[viewholder.pos].Price);
-                    decimal q;
-                    if (templocal[viewholder.pos] != null)
+                    var unitPrice = mItems[viewholder.pos].Price;
+                    decimal enteredQuantity;
+                    if (quantityTexts[viewholder.pos] != null)
                     {
                         // Text that is not numeric (such as a lone ".") counts as 0.
-                        decimal.TryParse(templocal[viewholder.pos], out q);
+                        decimal.TryParse(quantityTexts[viewholder.pos], out enteredQuantity);
                     }
                     else {
-                        q = 0.00m;
+                        enteredQuantity = 0.00m;
                     }
-                    string lineTotalString = "$" + String.Format("{0:0.00}", Math.Round(p * q, 2));
+                    string lineTotalString = "$" + String.Format("{0:0.00}", Math.Round(unitPrice * enteredQuantity, 2));
                     // Totals of 9 or more characters (for example "$1234.56") are cut to their
                     // first 6 characters plus "...", so "$1234.56" shows as "$1234...".
                     if (lineTotalString.Length >= 9)
@@ -290,26 +290,26 @@ namespace ObnoRo.Android.Screens.OrderScreen
             viewholder.qtyChanged = (sender, args) =>
             {
 
-                // Rebinding sets Text equal to templocal, so this comparison skips the rebind and
+                // Rebinding sets Text equal to quantityTexts, so this comparison skips the rebind and
                 // reacts only to edits made by the user.
-                if (viewholder.edtxtQty.Text != templocal[viewholder.pos])
+                if (viewholder.edtxtQty.Text != quantityTexts[viewholder.pos])
                 {
-                    templocal[viewholder.pos] = args.Editable.ToString();
+                    quantityTexts[viewholder.pos] = args.Editable.ToString();
 
                     if (viewholder.edtxtQty.Text != null && viewholder.edtxtQty.Text != ""
                         && double.TryParse(viewholder.edtxtQty.Text, out double quantity) && double.Parse(viewholder.edtxtQty.Text) != 0)
                     {
-                        var q = Convert.ToDecimal(mItems[viewholder.pos].Price);
-                        decimal r;
+                        var unitPrice = mItems[viewholder.pos].Price;
+                        decimal enteredQuantity;
                         if (viewholder.edtxtQty.Text != null && viewholder.edtxtQty.Text != "")
                         {
-                            r = Convert.ToDecimal(viewholder.edtxtQty.Text);
+                            enteredQuantity = Convert.ToDecimal(viewholder.edtxtQty.Text);
                         }
                         else
                         {
-                            r = 0.00m;
+                            enteredQuantity = 0.00m;
                         }
-                        string lineTotalString = "$" + String.Format("{0:0.00}", Math.Round(q * r, 2));
+                        string lineTotalString = "$" + String.Format("{0:0.00}", Math.Round(unitPrice * enteredQuantity, 2));
                         if (lineTotalString.Length >= 9)
                         {
                             lineTotalString = lineTotalString.Substring(0, 6) + "...";
@@ -328,15 +328,14 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         };
                         if (NewOrderItems != null && NewOrderItems.Count > 0)
                         {
-                            IEnumerable<DocumentItem> output = null;
-                            output = NewOrderItems.Where(
+                            IEnumerable<DocumentItem> matchingItems = NewOrderItems.Where(
                              delegate (DocumentItem documentItem)
                              {
                                  return documentItem.ItemId == mItems[viewholder.pos].ItemId;
                              });
-                            if (output != null && output.Count() > 0)
+                            if (matchingItems != null && matchingItems.Count() > 0)
                             {
-                                var itemSelected = output.ElementAt(0);
+                                var itemSelected = matchingItems.ElementAt(0);
                                 if (itemSelected.DocumentRowId != null)
                                 {
                                     newLineItemOrderDetail.DocumentRowId = itemSelected.DocumentRowId;
@@ -380,15 +379,14 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         {
                             if (NewOrderItems != null && NewOrderItems.Count > 0)
                             {
-                                IEnumerable<DocumentItem> output = null;
-                                output = NewOrderItems.Where(
+                                IEnumerable<DocumentItem> matchingItems = NewOrderItems.Where(
                                  delegate (DocumentItem documentItem)
                                  {
                                      return documentItem.ItemId == mItems[viewholder.pos].ItemId;
                                  });
-                                if (output != null && output.Count() > 0)
+                                if (matchingItems != null && matchingItems.Count() > 0)
                                 {
-                                    var itemSelected = output.ElementAt(0);
+                                    var itemSelected = matchingItems.ElementAt(0);
                                     if (itemSelected.DocumentRowId != null)
                                     {
                                         itemSelected.Quantity = 0;

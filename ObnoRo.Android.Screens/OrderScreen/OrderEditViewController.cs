@@ -35,10 +35,10 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
         List<DocumentRow> documentDetailList;
         string documentId;
-        string documnetNumber;
+        string documentNumber;
         OrderEditListViewItemAdapter adapter;
         ListView listView;
-        string[] arrTemp;
+        string[] quantityTexts;
         List<string> itemIDAddedtoTemplate;
         public List<DocumentItem> orderItems;
         string accountId;
@@ -163,19 +163,19 @@ namespace ObnoRo.Android.Screens.OrderScreen
         void ListView_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             Intent intent = new Intent(this, typeof(OrderDetailItemEditViewController));
-            float quantityd = 0;
+            float quantity = 0;
             // If the text does not parse, for example the blank shown for zero, TryParse leaves
             // the quantity at 0.
-            float.TryParse(arrTemp[e.Position], out quantityd);
-            documentDetailList.ElementAt(e.Position).Quantity = quantityd;
+            float.TryParse(quantityTexts[e.Position], out quantity);
+            documentDetailList.ElementAt(e.Position).Quantity = quantity;
 
-            var queryCheckItem = orderItems.Where(item => item.ItemId == documentDetailList.ElementAt(e.Position).ItemId);
+            var matchingItems = orderItems.Where(item => item.ItemId == documentDetailList.ElementAt(e.Position).ItemId);
             DocumentItem orderItem = null;
-            if (queryCheckItem != null && queryCheckItem.Count() > 0)
+            if (matchingItems != null && matchingItems.Count() > 0)
             {
-                foreach (var tmp in queryCheckItem)
+                foreach (var match in matchingItems)
                 {
-                    orderItem = tmp;
+                    orderItem = match;
                     break;
                 }
             }
@@ -187,10 +187,10 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 documentDetailList.ElementAt(e.Position).Quantity = orderItem.Quantity;
             }
 
-            DocumentRowItem documentDetaiItem = new DocumentRowItem(documentDetailList.ElementAt(e.Position));
+            DocumentRowItem documentRowItem = new DocumentRowItem(documentDetailList.ElementAt(e.Position));
 
             intent.PutExtra("Position", e.Position);
-            intent.PutExtra("DocumentRowItem", documentDetaiItem);
+            intent.PutExtra("DocumentRowItem", documentRowItem);
             StartActivityForResult(intent, 0);
         }
 
@@ -209,27 +209,25 @@ namespace ObnoRo.Android.Screens.OrderScreen
                     return;
                 }
 
-                DocumentRowItem documentDetaiItem = (DocumentRowItem)data.GetParcelableExtra("DocumentRowItem");
+                DocumentRowItem documentRowItem = (DocumentRowItem)data.GetParcelableExtra("DocumentRowItem");
 
                 // Two screens return here with the same request code 0. The edit screen sends
                 // "DocumentRowItem"; the item search screen sends
                 // itemID/itemName/itemPrice/itemUOM. The parcel's presence decides which branch
                 // runs, and this branch returns before the search branch is reached.
-                if (documentDetaiItem != null) //1st time updated item
+                if (documentRowItem != null) //1st time updated item
                 {
-                    int arrayIndex = 0; //used to get TextView to set text.
-
                     // The position was sent with the request in ListView_ItemClick and indexes
-                    // both arrTemp and documentDetailList, which must stay aligned.
-                    arrayIndex = data.GetIntExtra("Position", 0);
+                    // both quantityTexts and documentDetailList, which must stay aligned.
+                    int arrayIndex = data.GetIntExtra("Position", 0);
 
-                    var orderItemExists = orderItems.Where(item => item.ItemId == documentDetaiItem.ItemId);
+                    var matchingItems = orderItems.Where(item => item.ItemId == documentRowItem.ItemId);
 
-                    if (orderItemExists != null && orderItemExists.Count() > 0)
+                    if (matchingItems != null && matchingItems.Count() > 0)
                     {
                         // Only a change in quantity marks the order dirty here; a comment-only
                         // change is copied but does not add "*" or enable save.
-                        if (orderItemExists.ElementAt(0).Quantity.Equals(documentDetaiItem.Quantity) == false)
+                        if (matchingItems.ElementAt(0).Quantity.Equals(documentRowItem.Quantity) == false)
                         {
                             // The "*" on the title is the dirty flag that OnBackPressed checks, so
                             // it is appended once and never removed on this screen.
@@ -240,21 +238,21 @@ namespace ObnoRo.Android.Screens.OrderScreen
                             }
                         }
 
-                        orderItemExists.ElementAt(0).Quantity = documentDetaiItem.Quantity;
-                        orderItemExists.ElementAt(0).Comment = documentDetaiItem.Comment;
+                        matchingItems.ElementAt(0).Quantity = documentRowItem.Quantity;
+                        matchingItems.ElementAt(0).Comment = documentRowItem.Comment;
                         // ToArray copies the list but not the rows, so setting Comment on the copy
                         // changes the row held in documentDetailList.
-                        documentDetailList.ToArray()[arrayIndex].Comment = documentDetaiItem.Comment;
+                        documentDetailList[arrayIndex].Comment = documentRowItem.Comment;
 
-                        // arrTemp holds the quantity text shown per row; zero or less is stored as
+                        // quantityTexts holds the quantity text shown per row; zero or less is stored as
                         // an empty string so the field shows blank.
-                        if (documentDetaiItem.Quantity > 0)
+                        if (documentRowItem.Quantity > 0)
                         {
-                            arrTemp[arrayIndex] = documentDetaiItem.Quantity.ToString();
+                            quantityTexts[arrayIndex] = documentRowItem.Quantity.ToString();
                         }
                         else
                         {
-                            arrTemp[arrayIndex] = "";
+                            quantityTexts[arrayIndex] = "";
                         }
 
                     }
@@ -267,28 +265,28 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         }
 
                         var orderItem = new DocumentItem();
-                        orderItem.Quantity = documentDetaiItem.Quantity;
-                        orderItem.Comment = documentDetaiItem.Comment;
+                        orderItem.Quantity = documentRowItem.Quantity;
+                        orderItem.Comment = documentRowItem.Comment;
 
-                        if (documentDetaiItem.Quantity > 0)
+                        if (documentRowItem.Quantity > 0)
                         {
-                            arrTemp[arrayIndex] = documentDetaiItem.Quantity.ToString();
+                            quantityTexts[arrayIndex] = documentRowItem.Quantity.ToString();
                         }
                         else
                         {
-                            arrTemp[arrayIndex] = "";
+                            quantityTexts[arrayIndex] = "";
                         }
 
-                        documentDetailList.ToArray()[arrayIndex].Comment = documentDetaiItem.Comment;
+                        documentDetailList[arrayIndex].Comment = documentRowItem.Comment;
 
-                        orderItem.ItemId = documentDetaiItem.ItemId; //get from itemlist
+                        orderItem.ItemId = documentRowItem.ItemId; //get from itemlist
 
                         orderItems.Add(orderItem);
                     }
 
                     // A new adapter is built rather than notified so it picks up the current
-                    // arrTemp array.
-                    adapter = new OrderEditListViewItemAdapter(this, documentDetailList, arrTemp, orderItems, ref this.txtTotalItemCount, ref this.txtTotalPrice, ref this.mToolbar, ref this.menuSaveButton, ref this.txtDeliveryDate);
+                    // quantityTexts array.
+                    adapter = new OrderEditListViewItemAdapter(this, documentDetailList, quantityTexts, orderItems, ref this.txtTotalItemCount, ref this.txtTotalPrice, ref this.mToolbar, ref this.menuSaveButton, ref this.txtDeliveryDate);
 
                     listView.Adapter = adapter;
                     return;
@@ -297,9 +295,9 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 if (data.GetStringExtra("itemID") != null && data.GetStringExtra("itemName") != null && data.GetStringExtra("itemPrice") != null && data.GetStringExtra("itemUOM") != null)
                 {
 
-                    var docItemExists = documentDetailList.Where(docRow => docRow.ItemId == data.GetStringExtra("itemID"));
+                    var matchingRows = documentDetailList.Where(docRow => docRow.ItemId == data.GetStringExtra("itemID"));
 
-                    if (docItemExists == null || docItemExists.Count() == 0)
+                    if (matchingRows == null || matchingRows.Count() == 0)
                     {
                         if (!mToolbar.Title.Contains("*"))
                         {
@@ -319,37 +317,34 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         itemDocument.Price = Convert.ToDecimal(data.GetStringExtra("itemPrice"));
                         itemDocument.Quantity = 0;
 
-                        // New items go to the top, so every quantity in arrTemp must move down one
+                        // New items go to the top, so every quantity in quantityTexts must move down one
                         // slot to stay aligned with its row.
                         documentDetailList.Insert(0, itemDocument);
 
-                        // Example: rows [A, B] with arrTemp ["2", "5"]; after inserting C at 0,
-                        // tempArr becomes ["", "2", "5"] for [C, A, B].
-                        string[] tempArr = new string[documentDetailList.Count()];
+                        // Example: rows [A, B] with quantityTexts ["2", "5"]; after inserting C at 0,
+                        // shiftedQuantityTexts becomes ["", "2", "5"] for [C, A, B].
+                        string[] shiftedQuantityTexts = new string[documentDetailList.Count()];
 
-                        // With one row the list was empty before and arrTemp may never have been
+                        // With one row the list was empty before and quantityTexts may never have been
                         // created, so a fresh one-slot array is used.
                         if (documentDetailList.Count() == 1)
                         {
-                            arrTemp = new string[1];
-                            arrTemp[0] = "";
+                            quantityTexts = new string[1];
+                            quantityTexts[0] = "";
                         }
                         else
                         {
-                            tempArr[0] = "";
+                            shiftedQuantityTexts[0] = "";
 
-                            for (int i = 0; i < arrTemp.Length; i++)
+                            for (int i = 0; i < quantityTexts.Length; i++)
                             {
-                                tempArr[i + 1] = arrTemp[i];
+                                shiftedQuantityTexts[i + 1] = quantityTexts[i];
                             }
-
-                            arrTemp = new string[documentDetailList.Count()];
-
-                            arrTemp = tempArr;
+                            quantityTexts = shiftedQuantityTexts;
                         }
 
 
-                        adapter = new OrderEditListViewItemAdapter(this, documentDetailList, arrTemp, orderItems, ref this.txtTotalItemCount, ref this.txtTotalPrice, ref this.mToolbar, ref this.menuSaveButton, ref this.txtDeliveryDate);
+                        adapter = new OrderEditListViewItemAdapter(this, documentDetailList, quantityTexts, orderItems, ref this.txtTotalItemCount, ref this.txtTotalPrice, ref this.mToolbar, ref this.menuSaveButton, ref this.txtDeliveryDate);
 
                         listView.Adapter = adapter;
                     }
@@ -385,7 +380,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
             if (documentDetailResp.Success)
             {
                 this.accountId = documentDetailResp.Header.CustomerId;
-                this.documnetNumber = documentDetailResp.Header.DocumentNumber;
+                this.documentNumber = documentDetailResp.Header.DocumentNumber;
 
                 this.txtAccountName.Text = documentDetailResp.Header.CustomerName;
                 // DeliveryDate is nullable and .Value is read directly, so a successful response
@@ -398,20 +393,19 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 deliveryYear = documentDetailResp.Header.DeliveryDate.Value.Year;
                 deliveryMonth = documentDetailResp.Header.DeliveryDate.Value.Month;
                 deliveryDay = documentDetailResp.Header.DeliveryDate.Value.Day;
-                this.documentDetailList = new List<DocumentRow>();
                 this.documentDetailList = documentDetailResp.Rows.ToList();
 
-                mToolbar.Title = "Update Order " + "(" + this.documnetNumber + ")";
+                mToolbar.Title = "Update Order " + "(" + this.documentNumber + ")";
 
-                // With no rows, arrTemp and the adapter are left unset while the list is still
+                // With no rows, quantityTexts and the adapter are left unset while the list is still
                 // empty.
                 if (documentDetailResp.Rows != null && documentDetailResp.Rows.Count() > 0)
                 {
-                    this.arrTemp = new string[documentDetailResp.Rows.Count()];
+                    this.quantityTexts = new string[documentDetailResp.Rows.Count()];
                     int count = 0;
                     foreach (var row in this.documentDetailList)
                     {
-                        this.arrTemp[count] = row.Quantity.ToString();
+                        this.quantityTexts[count] = row.Quantity.ToString();
 
                         var documentItem = new DocumentItem();
                         // orderItems starts as a copy of every loaded row, keyed by ItemId, and is
@@ -425,7 +419,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                         count++;
                     }
 
-                    this.adapter = new OrderEditListViewItemAdapter(this, this.documentDetailList, this.arrTemp, orderItems, ref this.txtTotalItemCount, ref this.txtTotalPrice, ref this.mToolbar, ref this.menuSaveButton, ref this.txtDeliveryDate);
+                    this.adapter = new OrderEditListViewItemAdapter(this, this.documentDetailList, this.quantityTexts, orderItems, ref this.txtTotalItemCount, ref this.txtTotalPrice, ref this.mToolbar, ref this.menuSaveButton, ref this.txtDeliveryDate);
                     this.listView.Adapter = adapter;
                 }
 
@@ -487,7 +481,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 var info = (AdapterView.AdapterContextMenuInfo)menuInfo;
                 // DocumentRowId is used as the menu header; info.Position indexes
                 // documentDetailList directly.
-                string title = this.documentDetailList.ToArray()[info.Position].DocumentRowId;
+                string title = this.documentDetailList[info.Position].DocumentRowId;
                 menu.SetHeaderTitle(title);
                 string[] menuItems = Resources.GetStringArray(Resource.Array.menu);
 
@@ -506,26 +500,26 @@ namespace ObnoRo.Android.Screens.OrderScreen
             // Menu item ids are the indexes assigned in OnCreateContextMenu, so they map straight
             // back into the same string array.
             string menuItemName = menuItems[menuItemIndex];
-            string documentID = this.documentDetailList.ToArray()[info.Position].DocumentRowId;
+            string documentRowId = this.documentDetailList[info.Position].DocumentRowId;
 
             if (menuItemName == "Edit")
             {
             }
             else if (menuItemName == "Delete")
             {
-                global::Android.App.AlertDialog.Builder dalert = new AlertDialog.Builder(this);
-                dalert.SetTitle(documentID);
-                dalert.SetMessage("Are you sure to delete this login?");
-                dalert.SetPositiveButton("Yes", delegate { });
-                dalert.SetNegativeButton("No", delegate { });
+                global::Android.App.AlertDialog.Builder confirmBuilder = new AlertDialog.Builder(this);
+                confirmBuilder.SetTitle(documentRowId);
+                confirmBuilder.SetMessage("Are you sure to delete this login?");
+                confirmBuilder.SetPositiveButton("Yes", delegate { });
+                confirmBuilder.SetNegativeButton("No", delegate { });
 
-                dalert.Show();
+                confirmBuilder.Show();
             }
 
             return true;
         }
 
-        //CONTEXT MENU COMPLETED
+        //CONTEXT MENU END
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
             MenuInflater.Inflate(Resource.Menu.orderEditMenu, menu);
@@ -537,10 +531,10 @@ namespace ObnoRo.Android.Screens.OrderScreen
             this.menuSaveButton.SetEnabled(false); //default state disabled
 
             // The title is enlarged 1.5× by a span that covers the whole text.
-            var style = new SpannableString(this.menuSaveButton.ToString());
-            int length = style.Length();
-            style.SetSpan(new RelativeSizeSpan(1.5f), 0, length, SpanTypes.ExclusiveExclusive);
-            this.menuSaveButton.SetTitle(style);
+            var spannableTitle = new SpannableString(this.menuSaveButton.ToString());
+            int length = spannableTitle.Length();
+            spannableTitle.SetSpan(new RelativeSizeSpan(1.5f), 0, length, SpanTypes.ExclusiveExclusive);
+            this.menuSaveButton.SetTitle(spannableTitle);
 
             return base.OnCreateOptionsMenu(menu);
         }
@@ -556,7 +550,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
 
                 // The confirmation shows the total worked out from orderItems and the price of
                 // each matching row.
-                builder.SetMessage("Are you sure to update the order #" + documnetNumber + " for total price of $" + calculateTotalPrice().ToString() + " on delivery date " + txtDeliveryDate.Text + "?");
+                builder.SetMessage("Are you sure to update the order #" + documentNumber + " for total price of $" + calculateTotalPrice().ToString() + " on delivery date " + txtDeliveryDate.Text + "?");
 
                 // The returned task is not awaited, so the dialog closes before the update
                 // finishes.
@@ -687,19 +681,19 @@ namespace ObnoRo.Android.Screens.OrderScreen
         /// <summary>
         /// Returns milliseconds since 1970-01-01 for the start of the next day in whole days, which
         /// DatePicker.MinDate expects. Example: if 19,000 full days and some hours have passed
-        /// since 1970, ts.Days is 19000, day is 19001, and the result is 19001 × 86,400,000 ms,
+        /// since 1970, sinceEpoch.Days is 19000, days is 19001, and the result is 19001 × 86,400,000 ms,
         /// midnight at the start of day 19001.
         /// </summary>
         public static long SetMinDate()
         {
 
             DateTime now = DateTime.Now;
-            DateTime dt = new DateTime(1970, 1, 1);
-            TimeSpan ts = now - dt;
+            DateTime unixEpoch = new DateTime(1970, 1, 1);
+            TimeSpan sinceEpoch = now - unixEpoch;
             // Adding one day while dropping the partial day moves the limit to the next midnight
             // rather than the current moment.
-            int day = ts.Days + 1;
-            return (long)TimeSpan.FromDays(day).TotalMilliseconds;
+            int days = sinceEpoch.Days + 1;
+            return (long)TimeSpan.FromDays(days).TotalMilliseconds;
         }
 
         private async Task<bool> checkDeliveryDate()
@@ -716,8 +710,7 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 DateTime deliveryDate = DateTime.ParseExact(deliveryDateString, "dd/MM/yyyy", null);
                 // The check uses the account id from the launching intent, not the customer id
                 // loaded with the order.
-                var rspns = await documentService.CheckDeliveryDate(server, this.selectedAccountID, deliveryDate);
-                CheckDeliveryDateResponse response = rspns;
+                CheckDeliveryDateResponse response = await documentService.CheckDeliveryDate(server, this.selectedAccountID, deliveryDate);
 
                 if (response != null)
                 {
@@ -812,8 +805,8 @@ namespace ObnoRo.Android.Screens.OrderScreen
                 {
                     // Each order item must have a row with the same ItemId in documentDetailList;
                     // the first match supplies the price.
-                    var arrDocRow = documentDetailList.Where(docRow => docRow.ItemId == orderItem.ItemId);
-                    totalPrice += arrDocRow.ToArray()[0].Price * Convert.ToDecimal(orderItem.Quantity);
+                    var matchingRows = documentDetailList.Where(docRow => docRow.ItemId == orderItem.ItemId);
+                    totalPrice += matchingRows.ToArray()[0].Price * Convert.ToDecimal(orderItem.Quantity);
                 }
 
                 return totalPrice;
