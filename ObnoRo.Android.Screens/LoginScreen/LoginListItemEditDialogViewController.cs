@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using Android.Graphics.Drawables;
 using Android.Support.V7.Widget;
 using Android.Support.V7.App;
 using ObnoRo.Android.Screens.Helper;
